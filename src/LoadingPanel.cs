@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to AbstractPanel.
+/// </summary>
+public class LoadingPanel : AbstractPanel {
+}
