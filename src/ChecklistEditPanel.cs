@@ -1,5 +1,4 @@
 using System;
-using Assets.Source.Checklists;
 using UnityEngine;
 using UnityEngine.UI;
 

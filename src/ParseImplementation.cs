@@ -9,6 +9,31 @@ using SimpleJSON;
 public class ParseImplementation
 {
 
+    // Response keys
+    public const string Success = "success";
+    public const string Text = "text";
+    public const string Count = "count";
+    public const string Results = "results";
+    public const string User = "user";
+    public const string CustomerInfo = "customerInfo";
+    public const string SavedItem = "savedItem";
+    public const string Verified = "verified";
+    public const string CustomerId = "customerId";
+    public const string SyncedCustomerInfo = "syncedCustomerInfo";
+    public const string PullListItems = "pullListItems";
+    public const string PickupItems = "pickupItems";
+    public const string SavedInfo = "savedInfo";
+    public const string EndDate = "endDate";
+    public const string Sku = "sku";
+    public const string Channel = "channel";
+    public const string ValidSubscription = "validSubscription";
+    public const string HttpResponse = "httpResponse";
+    public const string AppleResponse = "appleResponse";
+    public const string GoogleResponse = "googleResponse";
+    public const string MillisToExpiration = "millisToExpiration";
+    public const string ProductId = "productId";
+    public const string IsAutoRenew = "isAutoRenew";
+
     public delegate void ImageCallback(Texture2D texture);
     public delegate void ResponseDelegate(Dictionary<string, object> response);
 

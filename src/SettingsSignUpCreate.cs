@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Parse;
-using Types;
 
 /// <summary>
 /// Sign-up form that fills the local CustomerInfo from the inputs and shows the loading panel while

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Parse;
-using Types;
 
 /// <summary>
 /// Links an existing customer ID to a new login after checking the email, the password pair and the
