@@ -57,6 +57,8 @@ public class DebugDisplay : MonoBehaviour
     /// <summary>Called when this component is loaded. Disabling setting the component</summary>
     private void Awake()
     {      
+        Application.RegisterLogCallback(LogCallback);
+
         // Disable the component
         enabled = false;
     }

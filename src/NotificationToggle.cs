@@ -66,6 +66,9 @@ public class NotificationToggle : MonoBehaviour {
         awaiting = true;
         if (value) {
             Toggle.interactable = false;
+            App.Parse.SubscribeToChannel(channel, OnSubscribedToChannel);
+        } else {
+            App.Parse.UnsubscribeFromChannel(channel, OnUnsubscribedFromChannel);
         }
     }
 

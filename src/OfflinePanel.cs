@@ -38,6 +38,7 @@ public class OfflinePanel : MonoBehaviour
     public void RetryLastCloudCall()
     {
         Debug.Log("Retry Last Cloud Call: " + lcc.name);
+        App.Parse.StartCoroutine(App.Parse.Impl.CloudCallAsync(lcc.name, lcc.parameters, lcc.callback, true));
     }
 
     public void RestartApp()

@@ -71,6 +71,12 @@ public class ParseBehaviour : MonoBehaviour {
 
     void Start() {
         App.UI.LoadingPanel.SetActive(true);
+        if (string.IsNullOrEmpty(CachedUserName)) {
+            StartCoroutine(Impl.CreateUserCoroutine(SystemInfo.deviceUniqueIdentifier, DefaultPassword, SystemInfo.deviceUniqueIdentifier + DefaultEmail, OnCreateDefaultUser));
+        }
+        else {
+            StartCoroutine(Impl.LoginCoroutine(CachedUserName, CachedPassword, OnLoggedIn));
+        }
     }
 
     #region Public Methods

@@ -883,7 +883,7 @@ public class ParseImplementation
                                 callback = callback
                             };
 
-                            App.UI.OfflinePanel.GetComponentInChildren<OfflinePanel>().ShowPanel(true, llc);
+                            App.UI.OfflinePanel.GetComponentInChildren<OfflinePanel>(true).ShowPanel(true, llc);
                         }
                     }
                 }

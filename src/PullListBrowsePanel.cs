@@ -256,11 +256,10 @@ public class PullListBrowsePanel : MonoBehaviour, ITabActivateListener
 		nothingToDisplayWidget.SetActive(false);
 
 		ShowLoading();
-		// Both branches are empty, so no count request is issued from here.
 		switch (SearchType)
 		{
-			case PullListSearchType.PremierePublisher: break;
-			case PullListSearchType.Category: break;
+			case PullListSearchType.PremierePublisher: App.Parse.GetDiamondItemCountForPremierePublisher(SearchString, OnCountReceived); break;
+			case PullListSearchType.Category: App.Parse.GetDiamondItemCountForCategories(categories[SearchString], OnCountReceived); break;
 		}
 	}
 
@@ -268,8 +267,8 @@ public class PullListBrowsePanel : MonoBehaviour, ITabActivateListener
 	{
 		switch (SearchType)
 		{
-			case PullListSearchType.PremierePublisher: break;
-			case PullListSearchType.Category: break;
+			case PullListSearchType.PremierePublisher: App.Parse.GetUpcomingDiamondItemsByPublisher(offset, maxItemsToPull, SearchString, OnItemsReceived); break;
+			case PullListSearchType.Category: App.Parse.GetUpcomingDiamondItemsInCategories(offset, maxItemsToPull, categories[SearchString], OnItemsReceived); break;
 		}
 
 		ShowLoading();
@@ -303,6 +302,22 @@ public class PullListBrowsePanel : MonoBehaviour, ITabActivateListener
 
 	public void OnTabActivated()
 	{
+		if (items == null)
+		{
+			filterTitleText.text = SearchString.ToUpper();
+
+			if (firstTimeOpened)
+			{
+				if (filterPanel != null)
+				{
+					filterPanel.SetActive(true);
+				}
+
+				firstTimeOpened = false;
+			}
+
+			GetCount();
+		}
 	}
 
 	private void OnCountReceived(bool success,ParseErrorResponse error, long count)

@@ -10,6 +10,7 @@ public class SaveItemsPanel : StaticPanel {
     public void Save()
     {
         App.UI.LoadingPanel.SetActive(true);
+        App.Parse.SavePullList(App.UserInfo.User.ObjectId, App.PullList.ItemsToAdd, OnPullListSaved);
     }
 
     // Called when the player wants to save item in main pull list
@@ -24,10 +25,11 @@ public class SaveItemsPanel : StaticPanel {
             if (currentItem.DiamondItem.DiamondNo == itemToSave.DiamondNo)
             {
                 Debug.Log("SaveSingleTempItem :" + currentItem.DiamondItem.DisplayTitle);
-                // Shows the loading panel only when a match is found; the loading panel is then
-                // left on.
+                // Shows the loading panel only when a match is found; OnPullListSavedSingle hides
+                // it.
                 App.UI.LoadingPanel.SetActive(true);
                 candidates.Add(currentItem);
+                App.Parse.SavePullList(App.UserInfo.User.ObjectId, candidates.ToArray(), OnPullListSavedSingle);
                 break;
             }
         }

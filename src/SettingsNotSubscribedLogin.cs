@@ -49,6 +49,7 @@ public class SettingsNotSubscribedLogin : AbstractPanel
 		}
 
         App.UI.LoadingPanel.SetActive(true);
+        App.Parse.RequestPasswordReset(emailInput.text, OnPasswordResetRequest);
 	}
 
     private void OnPasswordResetRequest()
@@ -121,10 +122,15 @@ public class SettingsNotSubscribedLogin : AbstractPanel
             {
                 OnLogOut();
             }
+            else
+            {
+                App.Parse.LogOutUser(OnLogOut);
+            }
     }
 
     void OnLogOut()
     {
+        App.Parse.LogInUser(emailInput.text, passwordInput.text, OnNewUserLoggedIn);
     }
 
 	
@@ -133,6 +139,7 @@ public class SettingsNotSubscribedLogin : AbstractPanel
 		if (success)
 		{
             App.UserInfo = new ParseUserInfo(user, customerInfo);
+            App.Store.RestorePurchases(OnRestore);
 		}
 		else
 		{
@@ -173,6 +180,20 @@ public class SettingsNotSubscribedLogin : AbstractPanel
 
     void Restore()
     {
+        verifyingSubscription = true;
+        verificationCount = App.Store.Receipts.Count;
+        responseCount = 0;
+        foreach (string receipt in App.Store.Receipts)
+        {
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                App.Parse.VerifyAppleSubscription(receipt, OnSubscriptionVerified);
+            }
+            else
+            {
+                App.Parse.VerifyAndroidSubscription(receipt, OnSubscriptionVerified);
+            }
+        }
     }
 
     void OnSubscriptionVerified(bool success, ParseErrorResponse error, bool validSubscription, DateTime expirationDate, string productId)
@@ -194,6 +215,8 @@ public class SettingsNotSubscribedLogin : AbstractPanel
                     cachedProductId = productId;
 
                     Debug.Log("Received valid sub, expires: " + expirationDate);
+                    App.Parse.UpdateSubscription(productId, expirationDate, OnSubscriptionUpdated);
+                    App.Parse.GetPullList(OnReceivedPullList);
                 }
                 else
                 {

@@ -65,6 +65,7 @@ public class SettingsSignUpCreate : AbstractPanel
 
             // Display loading panel while processing
             App.UI.LoadingPanel.SetActive(true);
+            App.Parse.UpdateCustomerInfo(info, OnCustomerInfoSaved);
         }
         else {
             this.GetComponentInSiblings<ErrorWindow>(false).Activate("Error", error);
@@ -200,6 +201,7 @@ public class SettingsSignUpCreate : AbstractPanel
         if (success) {
             // Create a local CustomerInfo on success
             App.UserInfo.CustomerInfo = savedInfo;
+            App.Parse.SetUsernameAndPassword(emailInput.text, passwordInput.text, OnSetUsernameAndPassword);
         }
         else {
             App.UI.LoadingPanel.SetActive(false);

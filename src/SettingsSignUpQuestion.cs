@@ -39,6 +39,7 @@ public class SettingsSignUpQuestion : AbstractPanel
 
             // Display loading panel while processing
             App.UI.LoadingPanel.SetActive(true);
+            App.Parse.CheckCustomerIdIsVerified(customerId, OnVerifyCheck);
         }
         else {
             GetComponentInParent<SettingsSignUpWidget>().ShowError("Error", error);
@@ -131,7 +132,7 @@ public class SettingsSignUpQuestion : AbstractPanel
     {
         if (success) {
             if (verified) {
-
+                App.Parse.SyncCustomerInfo(customerId, OnSync);
             }
             else {
                 App.UI.LoadingPanel.SetActive(false);
@@ -165,6 +166,7 @@ public class SettingsSignUpQuestion : AbstractPanel
 
             // Load the user's pull list
             App.PullList = new PullList(pullListItems, pickupItems);
+            App.Parse.SetUsernameAndPassword(emailInput.text, passwordInput.text, OnSetUsernameAndPassword);
         }
         else {
             App.UI.LoadingPanel.SetActive(false);

@@ -34,6 +34,7 @@ public class SettingsSubscriptionTab : MonoBehaviour, ITabActivateListener
 
     public void BuySubscription(string sku)
     {
+        App.Store.Purchase(sku);
     }
 
     public void UpdateSubscriptionToggles(string sku, DateTime renewDate)

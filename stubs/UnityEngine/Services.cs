@@ -35,7 +35,7 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message.ToString();
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
-            lock (gate) Console.WriteLine(prefix + text);
+            lock (gate) Console.WriteLine(prefix + text + (type == LogType.Exception && !string.IsNullOrEmpty(stack) ? "\n" + stack : ""));
             if (inCallback || !Application.HasLogListeners) return;
             inCallback = true;
             try { Application.RaiseLog(text, stack ?? new System.Diagnostics.StackTrace(2, false).ToString(), type); }

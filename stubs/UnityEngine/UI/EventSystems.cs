@@ -52,17 +52,7 @@ namespace UnityEngine.EventSystems
 
         [SerializeField] private int m_DragThreshold = 10;
 
-        public static EventSystem current
-        {
-            get { return s_EventSystems.Count > 0 ? s_EventSystems[0] : null; }
-            set
-            {
-                int index = s_EventSystems.IndexOf(value);
-                if (index < 0) return;
-                s_EventSystems.RemoveAt(index);
-                s_EventSystems.Insert(0, value);
-            }
-        }
+        public static EventSystem current { get { return s_EventSystems.Count > 0 ? s_EventSystems[0] : null; } }
 
         /// <summary>Pixels a pointer may move before the gesture counts as a drag.</summary>
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }

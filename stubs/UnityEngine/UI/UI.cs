@@ -190,18 +190,6 @@ namespace UnityEngine.UI
         public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
         public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToList()) {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
-        }
 
         /// <summary>Without switch-off allowed, the first toggle is turned on when none is.</summary>
         public void EnsureValidState()
@@ -299,7 +287,6 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<string> options) { m_Options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
     }
 
@@ -324,11 +311,6 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
         /// <summary>1 = content's top at the view's top, 0 = its bottom at the view's bottom.</summary>
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-            set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-        }
 
         /// <summary>Set by the host while a finger holds the content.</summary>
         internal bool dragging { get { return m_Dragging; } set { m_Dragging = value; } }

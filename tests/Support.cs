@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A fresh device per test: its own persistent data folder and Parse database file, a new player
+/// with no objects, and the app's statics as at a new start.
+/// </summary>
+public abstract class AppTest : IDisposable
+{
+    protected readonly string Dir;
+
+    protected AppTest()
+    {
+        Dir = Directory.CreateTempSubdirectory("apptest").FullName;
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Dir, "device"));
+        Environment.SetEnvironmentVariable("PARSE_DATA", Path.Combine(Dir, "db.json"));
+        Host.Reset();
+        Parse.StandIn.ParseServer.Reload();
+        UnityEngine.StandIn.Network.Online = true;
+        ((Dictionary<Type, MonoBehaviour>)typeof(HardCoreSingleton).GetField("sSingleton", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        App.UserInfo = null;
+        App.PullList = null;
+    }
+
+    /// <summary>Loads the example's scene as the player does at launch and lets it settle.</summary>
+    protected static void StartApp()
+    {
+        SceneManager.Register(0, "Main", Scene.Build);
+        Host.Build(Scene.Build);
+        Host.Run(1f);
+    }
+
+    /// <summary>Types the example's commands, one a line.</summary>
+    protected static void Do(params string[] commands)
+    {
+        foreach (string c in commands) Program.Execute(c);
+    }
+
+    protected static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
+
+    protected static string Text(string name) { return Find<UnityEngine.UI.Text>(name).text; }
+
+    public void Dispose()
+    {
+        Host.Reset();
+        UnityEngine.StandIn.Network.Online = true;
+        try { Directory.Delete(Dir, true); } catch (IOException) { }
+    }
+}
