@@ -15,6 +15,7 @@ public static class Program
 
     public static void Main()
     {
+        Host.RealTime = true;
         SceneManager.Register(0, "Main", Scene.Build);
         Host.Build(Scene.Build);
         Host.Run(1f);

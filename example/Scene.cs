@@ -115,6 +115,7 @@ public static partial class Scene
     static void BuildDialogs()
     {
         StaticPanel loading = Dialog<StaticPanel>("Loading");
+        loading.gameObject.AddComponent<Image>();
         loading.gameObject.AddComponent<TriviaTimer>().description = Kit.Label("LoadingTrivia", loading.transform);
 
         StaticPanel offlinePanel = Dialog<OfflinePanel>("OfflinePanel");

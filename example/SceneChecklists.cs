@@ -13,12 +13,10 @@ public static partial class Scene
     /// <summary>The conditions offered by the add and edit forms; "Mint" is their default.</summary>
     static readonly string[] ChecklistConditions = { "Mint", "Near Mint", "Very Fine", "Fine", "Very Good", "Good", "Fair" };
 
-    static void BuildChecklists()
+    static partial void BuildChecklists()
     {
-        GameObject root = Kit.Make("Checklists", Canvas, typeof(MoveablePanelWithTabs));
-        var panel = root.GetComponent<MoveablePanelWithTabs>();
-        panel.Set("panelName", "Checklists").Set("displayName", "CHECKLISTS")
-            .Set("backgroundColor", new Color(0.13f, 0.55f, 0.13f)).Set("colorLogo", Kit.Blank);
+        var panel = MainPanel<MoveablePanelWithTabs>("Checklists", "Checklists", "CHECKLISTS", new Color(0.13f, 0.55f, 0.13f));
+        GameObject root = panel.gameObject;
 
         // The two ChecklistPanels sit on sibling tab objects: moving a wish-list entry finds the
         // collection panel with GetComponentInSiblings.

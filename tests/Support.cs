@@ -44,6 +44,31 @@ public abstract class AppTest : IDisposable
         foreach (string c in commands) Program.Execute(c);
     }
 
+    /// <summary>Writes the Parse database file the backend reads at its first request.</summary>
+    protected void Seed(params string[] classes)
+    {
+        File.WriteAllText(Path.Combine(Dir, "db.json"), "{" + string.Join(",", classes) + "}");
+    }
+
+    protected static string Date(DateTime d)
+    {
+        return "{\"__type\":\"Date\",\"iso\":\"" + d.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture) + "Z\"}";
+    }
+
+    /// <summary>A shop customer: verified, with a subscription ending on the date given.</summary>
+    protected static string Customer(int customerId, DateTime subscriptionEnd)
+    {
+        return "{\"objectId\":\"c" + customerId + "\",\"customerId\":" + customerId + ",\"name\":\"Ann Reader\",\"verified\":true,\"subscriptionEndDate\":" + Date(subscriptionEnd) + "}";
+    }
+
+    protected static string Item(string diamondNo, string publisher, string title, string category, DateTime ship)
+    {
+        return "{\"objectId\":\"" + diamondNo + "\",\"diamondNo\":\"" + diamondNo + "\",\"stockNo\":\"STK" + diamondNo + "\",\"publisher\":\"" + publisher
+            + "\",\"mainDesc\":\"" + title + "\",\"fullTitle\":\"" + title + "\",\"category\":\"" + category + "\",\"issueNo\":\"1\",\"shipDate\":" + Date(ship) + "}";
+    }
+
+    protected static string Class(string name, params string[] objects) { return "\"" + name + "\":[" + string.Join(",", objects) + "]"; }
+
     protected static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
 
     protected static string Text(string name) { return Find<UnityEngine.UI.Text>(name).text; }

@@ -19,7 +19,10 @@ namespace UnityEngine.Events
 
         protected void Call(params object[] args)
         {
-            foreach (Delegate d in listeners.ToArray()) d.DynamicInvoke(args);
+            foreach (Delegate d in listeners.ToArray()) {
+                try { d.DynamicInvoke(args); }
+                catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
         }
 
         internal UnityEventBase CloneRemapped(Func<object, object> map)

@@ -220,10 +220,18 @@ namespace UnityEngine.StandIn
                 if (b.isActiveAndEnabled && !b.destroyed) Send(b, message);
         }
 
+        static readonly List<Action> nextFrame = new List<Action>();
+
+        /// <summary>Runs an action at the start of the next frame, as an answer from the network arrives.</summary>
+        public static void NextFrame(Action action) { nextFrame.Add(action); }
+
         /// <summary>One frame of dt seconds.</summary>
         public static void Step(float dt)
         {
             Time.Advance(dt);
+            List<Action> arrived = nextFrame.ToList();
+            nextFrame.Clear();
+            foreach (Action a in arrived) a();
             foreach (Behaviour b in ActiveBehaviours())
                 if (b.isActiveAndEnabled && started.Add(b)) Send(b, "Start");
             Each("Update");
@@ -241,11 +249,19 @@ namespace UnityEngine.StandIn
             if (pendingScene >= 0) LoadNow();
         }
 
+        /// <summary>When set, Run paces its frames to the clock, as a device does.</summary>
+        public static bool RealTime;
+
         /// <summary>Runs frames of 1/30 s until the seconds have passed.</summary>
         public static void Run(float seconds)
         {
             const float dt = 1f / 30f;
-            for (float t = 0; t < seconds - 0.0001f && !QuitRequested; t += dt) Step(dt);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (float t = 0; t < seconds - 0.0001f && !QuitRequested; t += dt) {
+                Step(dt);
+                int ahead = (int)((t + dt) * 1000 - clock.ElapsedMilliseconds);
+                if (RealTime && ahead > 0) System.Threading.Thread.Sleep(ahead);
+            }
         }
 
         // ---- Scenes ----
@@ -288,6 +304,7 @@ namespace UnityEngine.StandIn
             RootTransforms.Clear();
             coroutines.Clear();
             toDestroy.Clear();
+            nextFrame.Clear();
             awoken.Clear();
             started.Clear();
             enabledNow.Clear();
