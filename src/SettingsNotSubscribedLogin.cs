@@ -101,7 +101,7 @@ public class SettingsNotSubscribedLogin : AbstractPanel
 
 		// Finally check for characters after the period
 
-		string afterPeriodString = afterAtString.Substring(periodIndex);
+		string afterPeriodString = afterAtString.Substring(periodIndex + 1);
 
 		if (afterPeriodString.Length < 1)
 			return false;

@@ -22,9 +22,15 @@ public abstract class AppTest : IDisposable
         Dir = Directory.CreateTempSubdirectory("apptest").FullName;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Dir, "device"));
         Environment.SetEnvironmentVariable("PARSE_DATA", Path.Combine(Dir, "db.json"));
-        Host.Reset();
         Parse.StandIn.ParseServer.Reload();
         UnityEngine.StandIn.Network.Online = true;
+        Quit();
+    }
+
+    /// <summary>Ends the app as the device does: no objects left, the app's statics as new.</summary>
+    protected static void Quit()
+    {
+        Host.Reset();
         ((Dictionary<Type, MonoBehaviour>)typeof(HardCoreSingleton).GetField("sSingleton", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         App.UserInfo = null;
         App.PullList = null;
@@ -36,6 +42,17 @@ public abstract class AppTest : IDisposable
         SceneManager.Register(0, "Main", Scene.Build);
         Host.Build(Scene.Build);
         Host.Run(1f);
+    }
+
+    /// <summary>Plays frames until the condition holds (web answers arrive in real time), or fails.</summary>
+    protected static void RunUntil(Func<bool> done, float seconds = 10f)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done()) {
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
+            Host.Step(1f / 30f);
+            System.Threading.Thread.Sleep(2);
+        }
     }
 
     /// <summary>Types the example's commands, one a line.</summary>

@@ -16,7 +16,7 @@ namespace UnityEngine
         readonly int id = ++nextId;
         internal bool destroyed;
 
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         public int GetInstanceID() { return id; }
 
@@ -296,6 +296,8 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
+        /// <summary>A component has its GameObject's name; setting it renames the object, as in Unity.</summary>
+        public override string name { get { return gameObject != null ? gameObject.name : base.name; } set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
