@@ -210,4 +210,36 @@ public class BackendTests : AppTest
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
         }
     }
+
+    [Fact]
+    public void CallsNoScreenMakesAnswerFromTheBackend()
+    {
+        DateTime today = DateTime.Today;
+        DateTime wednesday = today.AddDays(((int)DayOfWeek.Wednesday - (int)today.DayOfWeek + 7) % 7);
+        Seed(Class("CustomerInfo", Customer(42, Later)),
+             Class("DiamondItem", Item("W1", "IMAGE COMICS", "SAGA #1", "1", new DateTime(wednesday.Year, wednesday.Month, wednesday.Day, 0, 0, 0, DateTimeKind.Utc)), Item("L1", "IMAGE COMICS", "LATER", "1", Later)),
+             Class("NorlariaContentItem", "{\"objectId\":\"n1\",\"title\":\"Store hours\"}"));
+        StartApp();
+
+        DiamondItem[] releases = null;
+        App.Parse.GetNewReleasesDiamondItems(0, 10, (ok, e, items) => releases = items);
+        NorlariaContentItem[] content = null;
+        App.Parse.GetNorlariaContentItems((ok, e, items) => content = items);
+        CustomerInfo byId = null;
+        App.Parse.StartCoroutine(App.Parse.Impl.GetCustomerInfoByIdCoroutine("c42", r => byId = (CustomerInfo)r["customerInfo"]));
+        Host.Run(0.2f);
+        Assert.Equal("W1", releases.Single().DiamondNo);
+        Assert.Equal("Store hours", content.Single().Title);
+        Assert.Equal(42, byId.CustomerId);
+
+        App.Parse.SyncCustomerInfo(42, (ok, e, info, items, pickups) => App.UserInfo.CustomerInfo = info);
+        Host.Run(0.2f);
+        bool valid = false;
+        App.Parse.GetValidSubscriptionByUserId((ok, e, v) => valid = v);
+        long pushed = -1;
+        App.Parse.StartCoroutine(App.Parse.Impl.PushToUserCoroutine(App.UserInfo.User.Username, "Your order is in", r => pushed = (long)r["count"]));
+        Host.Run(0.2f);
+        Assert.True(valid);
+        Assert.Equal(0, pushed);
+    }
 }
