@@ -77,7 +77,7 @@ public class BackendTests : AppTest
     [Fact]
     public void PullListSavesOnlyWithAValidSubscription()
     {
-        Seed(Class("CustomerInfo", Customer(42, Later), Customer(50, DateTime.Today.AddDays(-1))),
+        Seed(Class("CustomerInfo", Customer(42, Later)),
              Class("DiamondItem", Item("JAN250001", "MARVEL COMICS", "X-MEN #1", "1", Later)));
         StartApp();
         App.Parse.SyncCustomerInfo(42, (ok, e, info, items, pickups) => App.UserInfo.CustomerInfo = info);
@@ -95,7 +95,7 @@ public class BackendTests : AppTest
         Assert.Equal("X-MEN #1", list.Single().DiamondItem.MainDesc);
         Assert.Equal(2, list[0].Quantity);
 
-        App.Parse.SyncCustomerInfo(50, (ok, e, info, items, pickups) => App.UserInfo.CustomerInfo = info);
+        App.Parse.UpdateSubscription("sku", DateTime.Today.AddDays(-1), (ok, e, end, sku) => { });
         Host.Run(0.2f);
         valid = true;
         App.Parse.SavePullList(App.UserInfo.User.ObjectId, new[] { item }, (ok, v, e) => valid = v);

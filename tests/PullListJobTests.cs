@@ -247,8 +247,6 @@ public class PullListJobTests : AppTest
         Add("X-MEN #1", "click AddSingleAddButton");
         Add("BATMAN #1", "click AddSingleAddButton");
         Do("click PullListOrdersTabButton");
-        Console.WriteLine("ROWS " + string.Join("|", Titles("OrderItem(Clone)", "OrderItemTitle")) + " " + RowOf("OrderItem(Clone)", "OrderItemTitle", "X-MEN #1"));
-        Console.WriteLine(Host.Dump());
         Do("click OrderItemRemoveButton " + RowOf("OrderItem(Clone)", "OrderItemTitle", "X-MEN #1"));
         Assert.True(Shown("RemoveItemDialog"));
         Do("click RemoveItemYesButton");

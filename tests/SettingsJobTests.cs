@@ -154,6 +154,7 @@ public class SettingsJobTests : AppTest
         SeeError("SignUpError", "Success!", "Name: Ann Reader");
         Assert.False(Shown("SignUpWidget"));
         Assert.Equal(42, App.UserInfo.CustomerInfo.CustomerId);
+        Assert.True(App.UserInfo.HasLinkedAccount);
         Assert.Equal("ann@shop.example", App.UserInfo.User.Username);
         Assert.False(App.UI.LoadingPanelIsActive);
 
@@ -162,11 +163,6 @@ public class SettingsJobTests : AppTest
         App.Parse.LogInUser("ann@shop.example", "secret", (ok, e, u, c) => loggedIn = ok && c.CustomerId == 42);
         Host.Run(0.2f);
         Assert.True(loggedIn);
-        System.IO.File.WriteAllText("/tmp/probe21.txt", "sku=" + App.UserInfo.CustomerInfo.SubscriptionSku + " linked=" + App.UserInfo.HasLinkedAccount + " active=" + App.UserInfo.HasActiveSubscription + "\n" + Host.Dump());
-        Do("click HeaderSettingsButton", "click HeaderSettingsButton");
-        System.IO.File.AppendAllText("/tmp/probe21.txt", "\n----\n" + Host.Dump());
-        Do("click HeaderMenuButton", "click MenuPullList");
-        System.IO.File.AppendAllText("/tmp/probe21.txt", "\n----\n" + App.UI.CurrentPanel);
     }
 
     [Fact]
@@ -237,7 +233,6 @@ public class SettingsJobTests : AppTest
             Do("network off", "click PullListNotificationToggle");
             Assert.False(toggle.isOn);
             Assert.True(toggle.interactable);
-            System.IO.File.WriteAllText("/tmp/probe23.txt", Text("NotificationsErrorMessage") + "\n" + Host.Dump());
             SeeError("NotificationsError", "Error", "Unable to subscribe to channel");
             Do("network on");
         }

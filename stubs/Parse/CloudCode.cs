@@ -149,6 +149,16 @@ namespace Parse.StandIn
             if (All("_User").Any(u => u != user && Ref(u["customerInfo"]) == Id(customer))) {
                 throw new CloudError(208, "Customer ID is already linked");
             }
+            // The subscription bought on the user's own record goes with the user to the shop's record.
+            var previous = Get("CustomerInfo", Ref(user["customerInfo"]));
+            if (previous != null && previous != customer) {
+                if (string.IsNullOrEmpty(Str(customer["subscriptionSku"]))) {
+                    customer["subscriptionSku"] = previous["subscriptionSku"]?.DeepClone();
+                }
+                if (Date(previous["subscriptionEndDate"]) is DateTime end && !(Date(customer["subscriptionEndDate"]) >= end)) {
+                    customer["subscriptionEndDate"] = previous["subscriptionEndDate"].DeepClone();
+                }
+            }
             user["customerInfo"] = Pointer("CustomerInfo", customer);
             Save();
             var answer = PullListOf(Id(customer));
