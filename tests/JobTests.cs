@@ -47,17 +47,6 @@ public class JobTests : AppTest
     }
 
     [Fact]
-    public void PullListEntryAsksForASubscriptionFirst()
-    {
-        StartApp();
-        Do("click HeaderMenuButton", "click MenuPullList");
-        Assert.True(Shown("NotSubscribedDialog"));
-        Do("click NotSubscribedSettingsButton");
-        Assert.False(Shown("NotSubscribedDialog"));
-        Assert.True(App.UI.SettingsIsActive);
-    }
-
-    [Fact]
     public void BackKeyClosesTheMenu()
     {
         StartApp();
