@@ -52,7 +52,9 @@ public static partial class Scene
         onBack.AddListener(() => App.UI.MainMenuPanel.OnClose());
         back.Set("onBackButton", onBack);
 
-        new GameObject("DebugDisplay").AddComponent<DebugDisplay>();
+        // The debug console starts switched off; this stands in for the way a tester turns it on.
+        DebugDisplay debug = new GameObject("DebugDisplay").AddComponent<DebugDisplay>();
+        Kit.Button("DebugDisplayEnableButton", Canvas, () => debug.enabled = true);
     }
 
     static void BuildHeader()

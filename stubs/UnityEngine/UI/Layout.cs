@@ -271,11 +271,6 @@ namespace UnityEngine.UI
         protected override bool isVertical { get { return true; } }
     }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        protected override bool isVertical { get { return false; } }
-    }
-
     /// <summary>Places children in cells filled left to right, then top to bottom, from the upper left.</summary>
     public class GridLayoutGroup : LayoutGroup
     {
