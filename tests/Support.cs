@@ -22,6 +22,8 @@ public abstract class AppTest : IDisposable
         Dir = Directory.CreateTempSubdirectory("apptest").FullName;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Dir, "device"));
         Environment.SetEnvironmentVariable("PARSE_DATA", Path.Combine(Dir, "db.json"));
+        // Web requests stay on this machine; a test that serves content points this at its server.
+        Environment.SetEnvironmentVariable("UNITY_WWW_BASE", "http://127.0.0.1:9");
         Parse.StandIn.ParseServer.Reload();
         UnityEngine.StandIn.Network.Online = true;
         Quit();
