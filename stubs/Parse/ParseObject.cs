@@ -154,7 +154,7 @@ namespace Parse
         /// <summary>Fails with EmailNotFound for an unknown email, ConnectionFailed when offline.</summary>
         public static Task RequestPasswordResetAsync(string email)
         {
-            return ParseWire.Later(ParseWire.Send<object>(() => ParseServer.RequestPasswordReset(email), "result"));
+            return ParseWire.Send<object>(() => ParseServer.RequestPasswordReset(email), "result");
         }
     }
 

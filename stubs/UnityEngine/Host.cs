@@ -114,7 +114,7 @@ namespace UnityEngine.StandIn
             if (obj.destroyed) return;
             if (obj is GameObject go) {
                 List<GameObject> tree = Tree(go).ToList();
-                Deactivated(tree.Where(g => g.activeInHierarchy).ToList().Also(_ => go.activeSelfField = false));
+                go.SetActive(false);
                 foreach (GameObject g in tree)
                     foreach (Component c in g.components) {
                         if (c is Behaviour b && awoken.Remove(b)) Send(b, "OnDestroy");
@@ -137,8 +137,6 @@ namespace UnityEngine.StandIn
             else obj.destroyed = true;
         }
 
-        static T Also<T>(this T value, Action<T> action) { action(value); return value; }
-
         // ---- Coroutines ----
 
         internal sealed class CoroutineState
@@ -160,15 +158,11 @@ namespace UnityEngine.StandIn
             return state.handle;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        /// <summary>Stops the owner's coroutines: all of them, or those running the given routine.</summary>
+        internal static void StopCoroutines(Behaviour owner, IEnumerator routine)
         {
             foreach (CoroutineState s in coroutines)
                 if (s.owner == (object)owner && (routine == null || s.routine == routine)) s.done = true;
-        }
-
-        internal static void StopCoroutines(Behaviour b, IEnumerator routine)
-        {
-            if (b is MonoBehaviour mb) StopCoroutines(mb, routine);
         }
 
         static void Advance(CoroutineState s)

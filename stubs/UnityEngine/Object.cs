@@ -278,16 +278,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            if (name.Contains('/')) {
-                string[] parts = name.TrimStart('/').Split('/');
-                foreach (GameObject root in Host.Roots)
-                    if (root.name == parts[0] && root.activeInHierarchy) {
-                        Transform t = root.transform;
-                        for (int i = 1; i < parts.Length && t != null; i++) t = t.Find(parts[i]);
-                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                    }
-                return null;
-            }
             return Host.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
     }

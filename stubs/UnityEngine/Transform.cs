@@ -39,11 +39,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-        public Vector3 lossyScale
-        {
-            get { return parentField == null ? localScl : Vector3.Scale(parentField.lossyScale, localScl); }
-        }
-
         public Vector3 position
         {
             get { return parentField == null ? localPosition : parentField.TransformPoint(localPosition); }
@@ -116,12 +111,6 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentField) if (t == p) return true;
-            return false;
-        }
-
         internal virtual void CopyLocal(Transform from)
         {
             localPos = from.localPos;
@@ -179,7 +168,6 @@ namespace UnityEngine
             get
             {
                 Rect pr = ParentRect;
-                Vector2 a = Vector2.Lerp(anchorMinField, anchorMaxField, 0);
                 float x = pr.x + pr.width * (anchorMinField.x + (anchorMaxField.x - anchorMinField.x) * pivotField.x);
                 float y = pr.y + pr.height * (anchorMinField.y + (anchorMaxField.y - anchorMinField.y) * pivotField.y);
                 return new Vector2(x, y);
@@ -234,12 +222,8 @@ namespace UnityEngine
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             Rect pr = ParentRect;
-            Vector2 sd = sizeDeltaField;
-            Vector2 anchored = anchoredPosition;
-            if (axis == Axis.Horizontal) sd.x = size - pr.width * (anchorMaxField.x - anchorMinField.x);
-            else sd.y = size - pr.height * (anchorMaxField.y - anchorMinField.y);
-            sizeDeltaField = sd;
-            anchoredPosition = anchored;
+            if (axis == Axis.Horizontal) sizeDeltaField.x = size - pr.width * (anchorMaxField.x - anchorMinField.x);
+            else sizeDeltaField.y = size - pr.height * (anchorMaxField.y - anchorMinField.y);
         }
 
         /// <summary>Corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>

@@ -14,7 +14,7 @@ namespace UnityEngine.StandIn
         /// <summary>The n-th (from 1) active object with that name, depth first in hierarchy order; prints "not found: NAME" when there is none.</summary>
         static GameObject FindNamed(string name, int n)
         {
-            GameObject go = Roots.SelectMany(Tree).Where(g => g.name == name && g.activeInHierarchy).Skip(n - 1).FirstOrDefault();
+            GameObject go = AllObjects().Where(g => g.name == name && g.activeInHierarchy).Skip(n - 1).FirstOrDefault();
             if (go == null) Console.WriteLine("not found: " + name);
             return go;
         }
