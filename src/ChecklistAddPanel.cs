@@ -58,9 +58,10 @@ public class ChecklistAddPanel : MonoBehaviour
 
 		yearDropdown.value = curYear.ToString();
 
-		// Needs a ChecklistPanel ancestor. Options are refreshed from it on every enable.
+		// Needs a ChecklistPanel ancestor. Options are refreshed from it on every enable; a new
+		// entry can't be filed under "All Publishers".
 		var checklistPanel = GetComponentInParent<ChecklistPanel>();
-		publisherDropdown.options = checklistPanel.Publishers;
+		publisherDropdown.options = Array.FindAll(checklistPanel.Publishers, p => p != "All Publishers");
 	}
 
 	public void Activate()
@@ -79,7 +80,7 @@ public class ChecklistAddPanel : MonoBehaviour
 			int i = 0;
 			// Each non-matching option resets the choice to the first one, so with no match the
 			// first option stays selected. "All Publishers" maps to the fixed option at index 17.
-			foreach (string option in publisherDropdown.options)
+			foreach (string option in checklistPanel.Publishers)
 			{
 				if (checklistPanel.DisplayableSearchString == option)
 				{
@@ -125,7 +126,7 @@ public class ChecklistAddPanel : MonoBehaviour
 		{
 			ClearCacheAddInfo();
 			int i = 0;
-			foreach (string option in publisherDropdown.options)
+			foreach (string option in checklistPanel.Publishers)
 			{
 				if (checklistPanel.DisplayableSearchString == option)
 				{

@@ -114,7 +114,8 @@ public class ChecklistItem : ParseObject, IEquatable<ChecklistItem>, IComparable
 	
 	#region IComparable implementation
 	/// <summary>
-	/// Orders by title, then year (compared as text), then issue number.
+	/// Orders as ChecklistDB's pages do: by title, then year (compared as text) and issue number
+	/// descending.
 	/// </summary>
 	public int CompareTo (ChecklistItem other)
 	{
@@ -125,10 +126,10 @@ public class ChecklistItem : ParseObject, IEquatable<ChecklistItem>, IComparable
 		
 		if (Year != other.Year)
 		{
-			return Year.CompareTo(other.Year);
+			return other.Year.CompareTo(Year);
 		}
 		
-		return Issue.CompareTo(other.Issue);
+		return other.Issue.CompareTo(Issue);
 	}
 	#endregion
 	

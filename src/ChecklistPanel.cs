@@ -445,9 +445,9 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         {
             CleanUp();
 
-            // After removing one item, a count that is an exact multiple of the page size means
-            // the last page is now empty, e.g. 21 -> 20 items, so the panel steps back one page.
-            if (itemCount % maxItemsToPull == 0 && itemCount > 0)
+            // When the current page now lies past the last entry (e.g. 21 -> 20 items on page 2),
+            // the panel steps back one page.
+            if (offset >= itemCount && itemCount > 0)
             {
                 HideLoading();
 
@@ -483,7 +483,7 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         {
             CleanUp();
 
-            if (itemCount % maxItemsToPull == 0 && itemCount > 0)
+            if (offset >= itemCount && itemCount > 0)
             {
                 HideLoading();
 
@@ -516,7 +516,7 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         {
             CleanUp();
 
-            if (itemCount % maxItemsToPull == 0 && itemCount > 0)
+            if (offset >= itemCount && itemCount > 0)
             {
                 HideLoading();
 
@@ -631,12 +631,6 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         {
             Debug.Log("0");
             GetItems();
-
-            if (childArray.Length >= maxItemsToPull)
-            {
-                Debug.Log("1");
-                GetNextItems();
-            }
         }
         else if (insert > -1)
         {

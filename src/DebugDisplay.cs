@@ -59,6 +59,14 @@ public class DebugDisplay : MonoBehaviour
     {      
         Application.RegisterLogCallback(LogCallback);
 
+        // The console fills the screen; the gesture is one touch in each corner rect.
+        screenRect = new Rect(0, 0, Screen.width, Screen.height);
+        float w = Screen.width * gestureRectSize, h = Screen.height * gestureRectSize;
+        gestureRects.Add(new Rect(0, 0, w, h));
+        gestureRects.Add(new Rect(Screen.width - w, 0, w, h));
+        gestureRects.Add(new Rect(0, Screen.height - h, w, h));
+        gestureRects.Add(new Rect(Screen.width - w, Screen.height - h, w, h));
+
         // Disable the component
         enabled = false;
     }

@@ -39,8 +39,7 @@ public class FullscreenDropdown : StaticPanel, IPointerClickHandler {
         m_scrollRect.content.DestroyChildObjects();
 
         int selectedIndex = -1;
-        // The bound is Length - 1, so the last item is never shown.
-        for(int i = 0; i < items.Length - 1; ++i)
+        for(int i = 0; i < items.Length; ++i)
         {
             GameObject go = (GameObject)GameObject.Instantiate(m_dropdownItemPrefab);
             go.transform.SetParent(m_scrollRect.content, false);

@@ -170,7 +170,7 @@ public class ParseBehaviour : MonoBehaviour {
             Impl.SavePullList(userObjectId, itemsToSave, 
                 delegate(Dictionary<string, object> response) {
                     var success = (bool)response[ParseImplementation.Success];
-                    var validSubscription = (bool)response[ParseImplementation.ValidSubscription];
+                    var validSubscription = success && (bool)response[ParseImplementation.ValidSubscription];
 
                     if (success) {
                         if (validSubscription) {
@@ -449,7 +449,7 @@ public class ParseBehaviour : MonoBehaviour {
             Impl.ScrapeNewReleasesWebPage(
                 delegate(Dictionary<string, object> response) {
                     var success = (bool)response[ParseImplementation.Success];
-                    var webpageText = (string)response[ParseImplementation.Text];
+                    var webpageText = success ? (string)response[ParseImplementation.Text] : null;
                     callback(success, ParseErrorResponse.Empty, webpageText);
                 }
             )
@@ -559,7 +559,7 @@ public class ParseBehaviour : MonoBehaviour {
         StartCoroutine(Impl.GetValidSubscriptionByUserId(
             delegate(Dictionary<string, object> response) {
                 var success = (bool)response[ParseImplementation.Success];
-                var validSubscription = (bool)response[ParseImplementation.ValidSubscription];
+                var validSubscription = success && (bool)response[ParseImplementation.ValidSubscription];
                 if (success) {
                     if (validSubscription) {
                         callback(true, ParseErrorResponse.Empty, true);

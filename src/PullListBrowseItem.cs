@@ -31,13 +31,13 @@ public class PullListBrowseItem : MoveableMainPanel
     }
 
     /// <summary>
-    /// Items already in the pull list start disabled and dimmed to 25% alpha. The button is never
-    /// re-enabled here, so reused rows depend on EnableAddButton.
+    /// Items already in the pull list or waiting to be saved start disabled and dimmed to 25%
+    /// alpha. The button is never re-enabled here, so reused rows depend on EnableAddButton.
     /// </summary>
     public void SetInfo(DiamondItem diamondItem)
     {
 
-        if (App.PullList.ContainsItem(diamondItem))
+        if (App.PullList.ContainsItem(diamondItem) || App.PullList.ContainsItemForAdd(diamondItem))
         {
             addButton.interactable = false;
 

@@ -395,9 +395,6 @@ public class PullListBrowsePanel : MonoBehaviour, ITabActivateListener
 		t.SetInfo(item);
 		Transform objt = obj.GetComponent<Transform>();
 		objt.SetParent(grid.transform, false);
-		// Inserts before the grid's last child, keeping one trailing child (such as a footer) at
-		// the end.
-		objt.SetSiblingIndex(grid.transform.childCount - 2);
 		objt.localScale = Vector3.one;
 
 	}

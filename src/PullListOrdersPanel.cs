@@ -90,9 +90,6 @@ public class PullListOrdersPanel : MonoBehaviour
 
 	public void OnPullListSavedSingle(bool success, bool validSubscription, PullListOrderItem item, ParseErrorResponse error)
 	{
-		foreach (GameObject go in unsavedIndicators)
-			go.SetActive(false);
-
 		if (success)
 		{
 			if (validSubscription)
@@ -121,6 +118,13 @@ public class PullListOrdersPanel : MonoBehaviour
 		else
 		{
 			Debug.Log(error);
+		}
+
+		// The badges show the adds still pending.
+		for (int i = 0; i < unsavedIndicators.Length; i++)
+		{
+			unsavedIndicators[i].SetActive(App.PullList.ItemsToAdd.Length > 0);
+			unsavedTexts[i].text = App.PullList.ItemsToAdd.Length.ToString();
 		}
 	}
 

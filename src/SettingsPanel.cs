@@ -16,8 +16,9 @@ public class SettingsPanel : MoveablePanelWithTabs
 
 	public void OpenToSubscriptionTab()
 	{
-		TransitionInFromRight();
-		// Opens the tab at once with zero transition time while the panel slides in.
+		// Opens as the header's settings button does (menu closed, the screen before kept), then
+		// the tab at once with zero transition time while the panel slides in.
+		App.UI.HeaderPanel.TryOpenSettingsMenu();
 		ActivateTab(subscriptionTab, 0f);
 	}
 }

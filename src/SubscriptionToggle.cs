@@ -15,9 +15,8 @@ public class SubscriptionToggle : MonoBehaviour {
 	private void OnEnable() { Refresh(App.UserInfo.CustomerInfo.SubscriptionSku); }
 
 	public void Refresh(string subscriptionSku) {
-		// The state is always true here, so the toggle is on and the renewal date is shown
-		// whatever SKU is passed in.
-		bool state = true;
+		// On, with the renewal date, only for the subscription's own SKU.
+		bool state = subscriptionSku == actualSku;
 
 		toggle.isOn = state;
 		endDateWidget.SetActive(state);

@@ -241,5 +241,12 @@ public class BackendTests : AppTest
         Host.Run(0.2f);
         Assert.True(valid);
         Assert.Equal(0, pushed);
+
+        // A customer the backend doesn't have: the call fails and still answers.
+        bool? found = null;
+        App.UserInfo.CustomerInfo = new CustomerInfo { ObjectId = "gone" };
+        App.Parse.GetValidSubscriptionByUserId((ok, e, v) => found = ok);
+        Host.Run(0.2f);
+        Assert.False(found);
     }
 }

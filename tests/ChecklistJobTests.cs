@@ -121,9 +121,12 @@ public class ChecklistJobTests : AppTest
     [Fact]
     public void Job16AddAnEntryThroughTheAddPanel()
     {
+        // Marvel: 13 Avengers and 7 Spider-Man fill page 1, 3 X-Men on page 2.
+        SeedChecklist(new[] { ("Avengers", 13), ("Spider-Man", 7), ("X-Men", 3) }
+            .SelectMany(t => Enumerable.Range(1, t.Item2).Select(i => ("MARVEL COMICS", t.Item1, i, "1990", true))).ToArray());
         StartApp();
         OpenChecklists();
-        Assert.True(Shown("CollectionNothingToDisplay"));
+        Assert.Equal("1/2", Text("CollectionPageCount"));
         Do("click CollectionFilterClose", "click CollectionAddButton");
         Assert.True(Shown("CollectionAddPanel"));
         Assert.Equal("Marvel Comics", Text("CollectionAddPublisherValue"));   // the filter's publisher
@@ -146,7 +149,7 @@ public class ChecklistJobTests : AppTest
         Do("click CollectionAddYear", "click DropdownOptionText 3");
         Assert.Equal(year, Text("CollectionAddYearValue"));
         Do("click CollectionAddCondition");
-        Assert.Equal(new[] { "Mint", "Near Mint", "Very Fine", "Fine", "Very Good", "Good" }, Texts("DropdownOptionText"));
+        Assert.Equal(new[] { "Mint", "Near Mint", "Very Fine", "Fine", "Very Good", "Good", "Fair" }, Texts("DropdownOptionText"));
         Do("click FullscreenDropdownTitle");   // dismissed: the value stays
         Assert.Equal("Mint", Text("CollectionAddConditionValue"));
         Do("click CollectionAddCondition", "click DropdownOptionText 2");
@@ -172,25 +175,36 @@ public class ChecklistJobTests : AppTest
             new[] { "CollectionAddPublisherValue", "CollectionAddYearValue", "CollectionAddConditionValue" }.Select(Text));
         Do("click CollectionAddCancel");
         Assert.False(Shown("CollectionAddPanel"));
-        Assert.Single(Stored());
+        Assert.Equal(24, Stored().Count);
+
+        // On Marvel's full page 1, an entry sorting first, or among a title's issues (year and
+        // issue descending), is shown on this page.
+        Do("click CollectionFilterButton", "click CollectionFilterMarvelComics", "click CollectionAddButton",
+           "type CollectionAddTitleInput alpha flight", "click CollectionAddConfirm");
+        Assert.Equal("1/2", Text("CollectionPageCount"));
+        Assert.Equal(new[] { "Alpha flight", "Avengers #13" }, Texts("CollectionRowTitle").Take(2));
+        Do("click CollectionAddButton", "type CollectionAddTitleInput Spider-Man", "type CollectionAddIssueInput 8", "click CollectionAddConfirm");
+        Assert.Equal("1/2", Text("CollectionPageCount"));
+        Assert.Equal(new[] { "Spider-Man #8", "Spider-Man #7" }, Texts("CollectionRowTitle").Skip(14).Take(2));
     }
 
     [Fact]
     public void Job17EditDeleteAndMoveAWishListEntry()
     {
-        // 13 wish-list entries and one owned one.
+        // 21 wish-list entries and a full page of owned ones.
         var entries = new List<(string, string, int, string, bool)> { ("MARVEL COMICS", "Thor", 2, "2010", false),
-            ("DC COMICS", "Batman", 1, "1990", false), ("MARVEL COMICS", "Hulk", 5, "1985", false), ("MARVEL COMICS", "Avengers", 1, "2000", true) };
-        for (int i = 1; i <= 10; i++) entries.Add(("OTHER", "Zine", i, "1999", false));
+            ("DC COMICS", "Batman", 1, "1990", false), ("MARVEL COMICS", "Hulk", 5, "1985", false) };
+        for (int i = 1; i <= 18; i++) entries.Add(("OTHER", "Zine", i, "1999", false));
+        for (int i = 1; i <= 20; i++) entries.Add(("MARVEL COMICS", "Avengers", i, "2000", true));
         SeedChecklist(entries.ToArray());
         StartApp();
         OpenChecklists();
-        Assert.Equal(new[] { "Avengers #1" }, Texts("CollectionRowTitle"));
+        Assert.Equal("1/1", Text("CollectionPageCount"));
         Do("click ChecklistsWishListTabButton", "click WishListFilterClose");
-        Assert.Equal(new[] { "Batman #1", "Hulk #5", "Thor #2", "Zine #10" }, Texts("WishListRowTitle").Take(4));
-        Assert.Equal("1/1", Text("WishListPageCount"));
+        Assert.Equal(new[] { "Batman #1", "Hulk #5", "Thor #2", "Zine #18" }, Texts("WishListRowTitle").Take(4));
+        Assert.Equal("1/2", Text("WishListPageCount"));
 
-        // Delete
+        // Delete on page 1, 21 -> 20 entries: page 1 stays.
         Do("click WishListRowDelete 1");
         Assert.Equal(new[] { "Hulk #5", "Thor #2" }, Texts("WishListRowTitle").Take(2));
         Assert.Equal("1/1", Text("WishListPageCount"));
@@ -211,13 +225,19 @@ public class ChecklistJobTests : AppTest
         Assert.Equal("6", Stored()["Incredible Hulk #6"].GetProperty("issue").GetString());
         Assert.Equal("1/1", Text("WishListPageCount"));
 
-        // Move to the collection: gone from the wish list, owned, shown in the collection.
+        // Move to the collection: gone from the wish list, owned, shown on the collection's new page 2.
         Do("click WishListRowMove 2");
-        Assert.Equal(new[] { "Incredible Hulk #6", "Zine #10" }, Texts("WishListRowTitle").Take(2));
-        Assert.Equal(11, Texts("WishListRowTitle").Length);
+        Assert.Equal(new[] { "Incredible Hulk #6", "Zine #18" }, Texts("WishListRowTitle").Take(2));
+        Assert.Equal(19, Texts("WishListRowTitle").Length);
         Assert.Equal("True", Stored()["Thor #2"].GetProperty("owned").GetString());
         Do("click ChecklistsCollectionTabButton");
-        Assert.Equal(new[] { "Avengers #1", "Thor #2" }, Texts("CollectionRowTitle"));
-        Assert.Equal(13, Stored().Count);
+        Assert.Equal(new[] { "Thor #2" }, Texts("CollectionRowTitle"));
+        Assert.Equal("2/2", Text("CollectionPageCount"));
+
+        // Deleting the last page's only entry steps back a page.
+        Do("click CollectionRowDelete 1");
+        Assert.Equal("1/1", Text("CollectionPageCount"));
+        Assert.Equal("Avengers #20", Texts("CollectionRowTitle")[0]);
+        Assert.Equal(39, Stored().Count);
     }
 }

@@ -377,6 +377,10 @@ public class ComponentTests : AppTest
 
         Host.Step(0.1f);
         Assert.DoesNotContain("hello", GUI.Recorded);
+        Input.SetTouches(Fingers((500, 900), (520, 900), (540, 900), (560, 900)));
+        Host.Step(0.1f);
+        Host.Step(0.1f);
+        Assert.DoesNotContain("hello", GUI.Recorded);
 
         Input.SetTouches(Fingers((50, 50), (1030, 50), (50, 1870), (1030, 1870)));
         Host.Step(0.1f);

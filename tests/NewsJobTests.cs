@@ -165,7 +165,7 @@ public class NewsJobTests : AppTest, IDisposable
         Do("click NewThisWeekPreviewTitle");
         Assert.False(Shown("NewThisWeekPreview"));
 
-        Do("click NewThisWeekTitle 2");
+        Do("network off", "click NewThisWeekTitle 2");   // the image request fails at once
         Assert.Equal("B TITLE", Text("NewThisWeekPreviewTitle").Trim());
         RunUntil(() => Find<RawImage>("NewThisWeekPreviewImage").enabled);
         Assert.Equal("ImageNotAvailable", Image("NewThisWeekPreviewImage").name);

@@ -110,10 +110,14 @@ public class PullListJobTests : AppTest
         Assert.False(Shown("NotSubscribedDialog") || Shown("MainMenu"));
         Assert.Equal("Settings", Text("HeaderTitle"));
         Assert.True(Shown("SettingsSubscriptionTab") && Shown("NotSubscribedWidget"));
+        Do("click HeaderSettingsButton");
+        Assert.Equal("New This Week", Text("HeaderTitle"));
+        Assert.False(App.UI.SettingsIsActive);
+        Assert.True(Shown("Panel_NewThisWeek"));
 
         StartAs(true, false);
         Do("click HeaderMenuButton", "click MenuPullList");
-        Assert.False(Shown("NotSubscribedDialog") || Shown("MyPullList"));
+        Assert.False(Shown("NotSubscribedDialog") || Shown("MyPullList") || Shown("MainMenu") || Shown("HeaderAlphaCollider"));
         Assert.Equal("Settings", Text("HeaderTitle"));
         Assert.True(Shown("SettingsSubscriptionTab") && Shown("SignUpWidget"));
 
@@ -153,7 +157,7 @@ public class PullListJobTests : AppTest
         Assert.True(Shown("BrowseFilterPanel"));
         Assert.Equal("MARVEL COMICS", Text("BrowseFilterTitle"));
         Assert.Equal("1/2", Text("BrowsePageCount"));
-        Assert.Equal(20, Rows("BrowseItem(Clone)").Count);
+        Assert.Equal(Enumerable.Range(1, 20).Select(i => "MARVEL " + i.ToString("00") + " #1"), Titles("BrowseItem(Clone)", "BrowseItemTitle"));
         Assert.False(CanAdd("MARVEL 01 #1"));
         Assert.True(CanAdd("MARVEL 02 #1"));
         Assert.True(Find<Button>("BrowseNextButton").interactable && Find<Button>("BrowseLastButton").interactable);
@@ -200,6 +204,8 @@ public class PullListJobTests : AppTest
         Assert.False(CanAdd("SAGA #1"));
         Assert.True(CanAdd("BATMAN #1"));
         Assert.Equal("2", Text("BrowseUnsavedCount"));
+        Do("click BrowseFilterButton", "click FilterDCButton", "click BrowseFilterButton", "click FilterMarvelButton");
+        Assert.False(CanAdd("X-MEN #1") || CanAdd("SAGA #1"));   // still pending when the page loads again
 
         Do("click PullListOrdersTabButton");
         Assert.Equal("2", Text("OrdersTabUnsavedCount"));
@@ -221,9 +227,14 @@ public class PullListJobTests : AppTest
         Assert.False(Shown("SaveItemDialog"));
         Assert.Equal(("ORDER PLACED", null), (In(OrderRow("X-MEN #1"), "OrderItemPlaced"), In(OrderRow("X-MEN #1"), "OrderItemUnsaved")));
         Assert.Equal("UNSAVED", In(OrderRow("BATMAN #1"), "OrderItemUnsaved"));
+        Assert.Equal("1", Text("OrdersTabUnsavedCount"));
 
-        Do("click OrdersSaveAllButton", "click SaveItemsYesButton");
-        Assert.False(Shown("SaveItemsDialog") || Shown("OrdersTabUnsavedBadge"));
+        // Offline, Save all shows the offline panel; Retry saves.
+        Do("network off", "click OrdersSaveAllButton", "click SaveItemsYesButton");
+        Assert.True(Shown("OfflinePanel"));
+        Assert.False(Shown("SaveItemsDialog") || App.UI.LoadingPanelIsActive);
+        Do("network on", "click OfflineRetryButton");
+        Assert.False(Shown("OfflinePanel") || Shown("OrdersTabUnsavedBadge"));
         Assert.Equal("ORDER PLACED", In(OrderRow("BATMAN #1"), "OrderItemPlaced"));
         PullListItem[] saved = null;
         App.Parse.GetPullList((ok, e, items, pickups) => saved = items);

@@ -89,6 +89,7 @@ public class SettingsJobTests : AppTest
         Launch(Later, 42);
         Assert.False(Shown("SignUpWidget"));
         Assert.True(Find<UnityEngine.UI.Toggle>("MonthlySubscriptionToggle").isOn);
+        Assert.False(Find<UnityEngine.UI.Toggle>("YearlySubscriptionToggle").isOn || Shown("YearlyEndDate"));
         Assert.False(Find<UnityEngine.UI.Toggle>("YearlySubscriptionToggle").interactable);
         Assert.Equal("Renews on:\n" + Later.ToString("dd/MM/yyyy"), Text("MonthlyEndDateText"));
         Assert.Contains("OpenURL: market://details?id=", Printed("click ManageSubscriptionButton"));

@@ -1,7 +1,8 @@
 // Stand-in for Unity's immediate-mode GUI (IMGUI): GUI, GUILayout, GUILayoutOption, GUISkin and
 // GUIStyle, and TextAnchor. Nothing is rendered: each Box/Button drawn records its text for the frame, and the host
 // dump prints GUI.Recorded. Buttons are never clicked here (they return false) and sliders keep
-// their value. The host calls GUI.BeginFrame() before the frame's OnGUI calls.
+// their value. What is drawn inside an area of no size is clipped, as on screen, and not recorded.
+// The host calls GUI.BeginFrame() before the frame's OnGUI calls.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -57,9 +58,10 @@ namespace UnityEngine
             current = null;
             color = contentColor = backgroundColor = Color.white;
             GUILayout.groups.Clear();
+            GUILayout.emptyAreas.Clear();
         }
 
-        internal static void Record(string text) { if (!string.IsNullOrEmpty(text)) frame.Add(text); }
+        internal static void Record(string text) { if (!string.IsNullOrEmpty(text) && !GUILayout.emptyAreas.Contains(true)) frame.Add(text); }
 
         public static void Box(Rect position, string text) { Record(text); }
     }
@@ -74,6 +76,7 @@ namespace UnityEngine
     public static class GUILayout
     {
         internal static readonly Stack<string> groups = new Stack<string>();
+        internal static readonly Stack<bool> emptyAreas = new Stack<bool>();
 
         static void Begin(string kind) { groups.Push(kind); }
 
@@ -84,8 +87,8 @@ namespace UnityEngine
             else groups.Pop();
         }
 
-        public static void BeginArea(Rect screenRect) { Begin("Area"); }
-        public static void EndArea() { End("Area"); }
+        public static void BeginArea(Rect screenRect) { Begin("Area"); emptyAreas.Push(screenRect.width <= 0 || screenRect.height <= 0); }
+        public static void EndArea() { End("Area"); if (emptyAreas.Count > 0) emptyAreas.Pop(); }
         public static void BeginVertical(params GUILayoutOption[] options) { Begin("Vertical"); }
         public static void EndVertical() { End("Vertical"); }
         public static void BeginHorizontal(params GUILayoutOption[] options) { Begin("Horizontal"); }

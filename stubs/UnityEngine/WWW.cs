@@ -2,6 +2,7 @@
 // the thread pool, so the player loop is never blocked. UNITY_WWW_BASE (e.g. http://127.0.0.1:8000)
 // replaces the scheme and host of every URL, keeping path and query. With the host's network off
 // (StandIn.Network.Online false) or an unknown host, error is "Could not resolve host: <host>".
+// As in Unity's player loop, a result is seen only from the frame after the one that made the request.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -20,6 +21,8 @@ namespace UnityEngine
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
+        readonly int startFrame = Time.frameCount;
+        bool Ready { get { return done && Time.frameCount != startFrame; } }
         byte[] data = new byte[0];
         string failure;
 
@@ -64,13 +67,13 @@ namespace UnityEngine
             done = true;
         }
 
-        public bool isDone { get { return done; } }
-        public override bool keepWaiting { get { return !done; } }
+        public bool isDone { get { return Ready; } }
+        public override bool keepWaiting { get { return !Ready; } }
 
         /// <summary>Null while downloading and on success; otherwise what went wrong ("404 Not Found").</summary>
-        public string error { get { return done ? failure : null; } }
+        public string error { get { return Ready ? failure : null; } }
 
-        public byte[] bytes { get { return done ? data : new byte[0]; } }
+        public byte[] bytes { get { return Ready ? data : new byte[0]; } }
 
         /// <summary>The body as UTF-8 (a leading byte order mark dropped); empty until done.</summary>
         public string text
