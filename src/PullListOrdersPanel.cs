@@ -120,12 +120,7 @@ public class PullListOrdersPanel : MonoBehaviour
 			Debug.Log(error);
 		}
 
-		// The badges show the adds still pending.
-		for (int i = 0; i < unsavedIndicators.Length; i++)
-		{
-			unsavedIndicators[i].SetActive(App.PullList.ItemsToAdd.Length > 0);
-			unsavedTexts[i].text = App.PullList.ItemsToAdd.Length.ToString();
-		}
+		ShowUnsavedCount();
 	}
 
 	public void AddTempItemToGrid(DiamondItem item, bool recurring, int quantity)
@@ -176,12 +171,7 @@ public class PullListOrdersPanel : MonoBehaviour
 		panel.EnableAddButtonForItem(item);
 		App.PullList.RemoveItem(item);
 
-		for (int i = 0; i < unsavedIndicators.Length; i++)
-		{
-			// Badges stay visible only while unsaved adds remain.
-			unsavedIndicators[i].SetActive(App.PullList.ItemsToAdd.Length > 0);
-			unsavedTexts[i].text = App.PullList.ItemsToAdd.Length.ToString();
-		}
+		ShowUnsavedCount();
 
 	}
 
@@ -251,8 +241,14 @@ public class PullListOrdersPanel : MonoBehaviour
 			App.PullList.RemoveItem(str);
 		}
 
+		ShowUnsavedCount();
+	}
+
+	private void ShowUnsavedCount()
+	{
 		for (int i = 0; i < unsavedIndicators.Length; i++)
 		{
+			// Badges stay visible only while unsaved adds remain, and show their count.
 			unsavedIndicators[i].SetActive(App.PullList.ItemsToAdd.Length > 0);
 			unsavedTexts[i].text = App.PullList.ItemsToAdd.Length.ToString();
 		}
