@@ -47,9 +47,6 @@ public static partial class Scene
         var publishers = (Dictionary<string, string>)typeof(ChecklistPanel)
             .GetField("publishers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
         foreach (KeyValuePair<string, string> publisher in publishers) {
-            // The collection has no "All Publishers" view: the unfiltered page query lists
-            // wish-list entries only (ChecklistDB.GetAllWishlistItems).
-            if (!wishList && publisher.Value == "ALL PUBLISHERS") continue;
             string value = publisher.Value;
             string name = p + "Filter" + new string(publisher.Key.Where(char.IsLetterOrDigit).ToArray());
             Kit.Button(name, filterPanel.transform, () => { list.SetSearchString(value); filterPanel.SetActive(false); }, publisher.Key);

@@ -217,7 +217,8 @@ public class ChecklistDB : MonoBehaviour
         JSONClass database = (JSONClass)insiderDB;
         foreach (string key in database.keys)
         {
-            if (database[key]["checklistItem"]["publisher"].ToString().Replace("\"", string.Empty) == publisher && bool.Parse(database[key]["checklistItem"]["owned"].ToString().Replace("\"", string.Empty)) == owned)
+            // Every publisher's entries, as GetAllChecklistCount counts them.
+            if (bool.Parse(database[key]["checklistItem"]["owned"].ToString().Replace("\"", string.Empty)) == owned)
                 clilist.Add(database[key]);
         }
 

@@ -311,7 +311,7 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         pageCount = 0;
         itemCount = 0;
 
-        waitingToLoad = true;
+        waitingToLoad = false;
 
         firstButton.interactable = false;
         lastButton.interactable = false;
@@ -355,6 +355,10 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         previousButton.interactable = false;
 
         if(SearchString != "ALL PUBLISHERS")
+        {
+            ChecklistDB.GetChecklistItems(offset, maxItemsToPull, ItemsAreOwned, SearchString, OnItemsReceived);
+        }
+        else if (ItemsAreOwned)
         {
             ChecklistDB.GetAllChecklistItems(offset, maxItemsToPull, ItemsAreOwned, SearchString, OnItemsReceived);
         }
@@ -400,6 +404,8 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         else
         {
             Debug.Log(error);
+            HideLoading();
+            waitingToLoad = true;
         }
     }
 
@@ -410,8 +416,12 @@ public abstract class ChecklistPanel : MonoBehaviour, ITabActivateListener
         new WaitForEndOfFrame();
         HideLoading();
 
-        // The success flag is not checked here, so checklistItems is assumed to be non-null.
-        items = new List<ChecklistItem>(checklistItems as ChecklistItem[]);
+        // A failed request brings no items: its error is logged and the page is shown empty.
+        if (!success)
+        {
+            Debug.LogError(error);
+        }
+        items = new List<ChecklistItem>(checklistItems ?? new ChecklistItem[0]);
 
         foreach (ChecklistItem c in items)
         {

@@ -92,6 +92,11 @@ public class ChecklistJobTests : AppTest
         Assert.Equal("1/1", Text("CollectionPageCount"));
         Assert.Equal(new[] { "Aquaman #3", "Batman #1" }, Texts("CollectionRowTitle"));
 
+        // All publishers: every owned entry, in the same order.
+        Do("click CollectionFilterButton", "click CollectionFilterAllPublishers");
+        Assert.Equal("1/3", Text("CollectionPageCount"));
+        Assert.Equal(new[] { "Aquaman #3", "Avengers #15" }, Texts("CollectionRowTitle").Take(2));
+
         Do("click CollectionFilterButton", "click CollectionFilterTopCow");
         Assert.Equal("TOP COW", Text("CollectionFilterTitle"));
         Assert.Equal("0/0", Text("CollectionPageCount"));

@@ -69,10 +69,12 @@ public class RuleTests : AppTest
         Assert.Equal((5L, 2L), (Count(cb => ChecklistDB.GetAllChecklistCount("ALL PUBLISHERS", true, cb)), Count(cb => ChecklistDB.GetAllChecklistCount("ALL PUBLISHERS", false, cb))));
 
         // Title ascending, then year and issue descending; skip/limit take a window of that order.
-        Assert.Equal("Avengers 1985 #3, X-Men 2001 #1, X-Men 1990 #5, X-Men 1990 #2", List(cb => ChecklistDB.GetAllChecklistItems(0, 10, true, Marvel, cb)));
+        Assert.Equal("Avengers 1985 #3, X-Men 2001 #1, X-Men 1990 #5, X-Men 1990 #2", List(cb => ChecklistDB.GetChecklistItems(0, 10, true, Marvel, cb)));
         Assert.Equal("X-Men 2001 #1, X-Men 1990 #5", List(cb => ChecklistDB.GetChecklistItems(1, 2, true, Marvel, cb)));
-        Assert.Equal("X-Men 1990 #2", List(cb => ChecklistDB.GetAllChecklistItems(3, 2, true, Marvel, cb)));
-        Assert.Equal("", List(cb => ChecklistDB.GetAllChecklistItems(4, 2, true, Marvel, cb)));
+        Assert.Equal("X-Men 1990 #2", List(cb => ChecklistDB.GetChecklistItems(3, 2, true, Marvel, cb)));
+        Assert.Equal("", List(cb => ChecklistDB.GetChecklistItems(4, 2, true, Marvel, cb)));
+        // All publishers' owned entries, paged as GetAllChecklistCount counts them.
+        Assert.Equal("Batman 1989 #1, X-Men 2001 #1", List(cb => ChecklistDB.GetAllChecklistItems(1, 2, true, "ALL PUBLISHERS", cb)));
         // The all-publishers wish list: every unowned entry, grouped by publisher.
         Assert.Equal("Aquaman 2011 #4, Hulk 2010 #1", List(cb => ChecklistDB.GetAllWishlistItems(0, 10, "ALL PUBLISHERS", cb)));
     }
