@@ -450,7 +450,7 @@ public class ParseBehaviour : MonoBehaviour {
                 delegate(Dictionary<string, object> response) {
                     var success = (bool)response[ParseImplementation.Success];
                     var webpageText = success ? (string)response[ParseImplementation.Text] : null;
-                    callback(success, ParseErrorResponse.Empty, webpageText);
+                    callback(success, success ? ParseErrorResponse.Empty : new ParseErrorResponse(-1, (string)response[ParseImplementation.Text]), webpageText);
                 }
             )
         );
@@ -590,9 +590,6 @@ public class ParseBehaviour : MonoBehaviour {
             delegate(Dictionary<string, object> response) {
                 var success = (bool)response[ParseImplementation.Success];
                 if (success) {
-                    CachedUserName = email;
-                    CachedPassword = password;
-
                     var user = (ParseUser)response[ParseImplementation.User];
                     var customerInfo = (CustomerInfo)response[ParseImplementation.CustomerInfo];
 

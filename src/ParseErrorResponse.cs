@@ -23,11 +23,12 @@ public class ParseErrorResponse
 
 		// A failed server script arrives as ScriptError with its own code and message serialized
 		// as JSON in the message; unpack them so callers see the script's code. If the message is
-		// not parseable JSON, the outer ScriptError values are kept.
+		// not JSON with a code and a message, the outer ScriptError values are kept.
 		if (this.errorCode == ParseException.ErrorCode.ScriptError) {
-			JSONNode parsed = JSON.Parse (this.errorMessage);
+			JSONNode parsed = null;
+			try { parsed = JSON.Parse (this.errorMessage); } catch (Exception) { }
 
-			if (parsed != null) {
+			if (parsed != null && parsed ["code"] != null && parsed ["message"] != null) {
 				this.errorCode = (Parse.ParseException.ErrorCode)parsed ["code"].AsInt;
 				this.errorMessage = (string)parsed ["message"];
 			}
@@ -42,7 +43,7 @@ public class ParseErrorResponse
 
 	private ParseErrorResponse ()
 	{
-		// -1 marks the empty default, outside the real error codes.
+		// -1, outside the real error codes, marks the empty default (and errors that have no Parse code).
 		this.errorCode = (ParseException.ErrorCode)(-1);
 		this.errorMessage = string.Empty;
 	}

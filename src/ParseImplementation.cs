@@ -482,6 +482,7 @@ public class ParseImplementation
         {
             texture = www.texture;
         }
+        www.Dispose();
 
         if (callback != null)
         {
@@ -511,6 +512,7 @@ public class ParseImplementation
         {
             texture = www.texture;
         }
+        www.Dispose();
 
         if (callback != null)
         {
@@ -886,6 +888,13 @@ public class ParseImplementation
                             App.UI.OfflinePanel.GetComponentInChildren<OfflinePanel>(true).ShowPanel(true, llc);
                         }
                     }
+                }
+                else
+                {
+                    // Not a Parse error: no Parse code applies.
+                    response.Add("success", false);
+                    response.Add("code", -1);
+                    response.Add("message", e.Message);
                 }
 
                 break;

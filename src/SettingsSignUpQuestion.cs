@@ -118,7 +118,8 @@ public class SettingsSignUpQuestion : AbstractPanel
                 return false;
 
         // Some CIDs starts with leading 0
-        if (int.Parse(cid) < 1)
+        int id;
+        if (!int.TryParse(cid, out id) || id < 1)
             return false;
 
         return true;

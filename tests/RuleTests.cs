@@ -258,6 +258,10 @@ public class RuleTests : AppTest
         Assert.Equal((ParseException.ErrorCode.AccountAlreadyLinked, "Customer ID is already linked"), (unpacked.ErrorCode, unpacked.ErrorMessage));
         ParseErrorResponse plain = Error(ParseException.ErrorCode.ScriptFailed, "Invalid function");
         Assert.Equal((ParseException.ErrorCode.ScriptFailed, "Invalid function"), (plain.ErrorCode, plain.ErrorMessage));
+        foreach (string text in new[] { "Unexpected token } in JSON at position 12", "Bad value [x]", "{\"error\":\"Timed out\"}" }) {
+            ParseErrorResponse kept = Error(ParseException.ErrorCode.ScriptFailed, text);
+            Assert.Equal((ParseException.ErrorCode.ScriptFailed, text), (kept.ErrorCode, kept.ErrorMessage));
+        }
         Assert.Equal(100, Error(ParseException.ErrorCode.ConnectionFailed, "{\"code\":101,\"message\":\"x\"}").IntErrorCode);
         Assert.Equal((-1, ""), (ParseErrorResponse.Empty.IntErrorCode, ParseErrorResponse.Empty.ErrorMessage));
     }
