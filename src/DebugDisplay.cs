@@ -116,9 +116,10 @@ public class DebugDisplay : MonoBehaviour
             // Display the close button
             if (GUILayout.Button("X", GUILayout.Width(Screen.width * 0.10f), GUILayout.Height(Screen.height * 0.05f)))
             {
-                // Returning at once skips the rest of the layout for this frame; the Begin and End
-                // calls are still balanced because the horizontal group is the only one open.
+                // Returning at once skips the rest of the layout for this frame; the open horizontal
+                // group is ended first so the Begin and End calls stay balanced.
                 display = false;
+                GUILayout.EndHorizontal();
                 return;
             }
 

@@ -42,14 +42,14 @@ public class ErrorWindow : AbstractPanel {
     }
 
     void OnCloseClick() {
-        if (closeClickCallback != null) {
-            closeClickCallback();
-        }
-
-        // The callback runs before any hide, so it can open this window again by setting
-        // closeWindowOnClick to false.
+        // The window hides before the callback runs, so a callback that shows another error here
+        // keeps it shown.
         if (closeWindowOnClick) {
             SetActive(false);
+        }
+
+        if (closeClickCallback != null) {
+            closeClickCallback();
         }
     }
 }

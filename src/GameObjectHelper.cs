@@ -14,10 +14,8 @@ public class GameObjectHelper : MonoBehaviour
         // as well as a null reference.
         if (go)
         {
-            // This tests activeInHierarchy, not activeSelf. If the object is active itself but its
-            // parent is inactive, this branch calls SetActive(true), and the object stays hidden
-            // because the parent is still inactive.
-            if (go.activeInHierarchy)
+            // This tests activeSelf, so an object under an inactive parent is still switched off.
+            if (go.activeSelf)
             {
                 go.SetActive(false);
             }

@@ -48,6 +48,8 @@ public class HeaderPanel : MonoBehaviour {
 				// The current panel must be saved before it becomes "Settings", or going back
 				// would return to Settings.
 				prevPanelTarget = App.UI.CurrentPanel;
+				MoveablePanel prevPanel = (MoveablePanel)App.UI[prevPanelTarget];
+				prevPanel.TransitionOutToLeft(App.Options.DefaultTransitionDuration);
 				App.UI.SetCurrentPanel("Settings");
 
 				MoveablePanel settings = (MoveablePanel)App.UI["Settings"];

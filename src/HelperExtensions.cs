@@ -374,14 +374,14 @@ public static class HelperExtensions
         {
             // Store the current transform and its parent
             Transform trans = component.transform;
-            // A root object has no parent, so parent is null and parent.childCount below throws.
+            // A root object has no parent, and then no sibling is searched.
             Transform parent = trans.parent;
 
             // This stays null if there are no siblings or none of them has a T.
             T comp = null;
 
             // Cycle through the siblings children
-            for (int i = 0; i < parent.childCount; i++)
+            for (int i = 0; parent != null && i < parent.childCount; i++)
             {
                 // Get the child at location i
                 Transform child = parent.GetChild(i);

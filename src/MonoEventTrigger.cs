@@ -320,11 +320,12 @@ public class MonoEventTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// Defining OnRenderImage makes Unity treat this as an image effect, and since the handler does
-    /// not copy src to dest, the camera's output may come out blank.
+    /// Defining OnRenderImage makes Unity treat this as an image effect, so the handler copies src
+    /// to dest to keep the camera's output.
     /// </summary>
     void OnRenderImage(RenderTexture src, RenderTexture dest)
     {
+        Graphics.Blit(src, dest);
         Entry entry = FindTrigger(EventTriggerType.OnRenderImage);
 
         if (entry != null)

@@ -13,15 +13,14 @@ public class PlayTweenOnEnable : MonoBehaviour
 
 	void OnEnable()
 	{
-		// target is defaulted here but not read afterwards. Tweens are always gathered from this
-		// object.
+		// Tweens are gathered from target, which defaults to this object.
 		if(target == null)
 		{
 			target = gameObject;
 		}
 
 		// Inactive children are skipped by GetComponentsInChildren.
-		TweenBase[] tweens = includeChildren ? GetComponentsInChildren<TweenBase>() : GetComponents<TweenBase>();
+		TweenBase[] tweens = includeChildren ? target.GetComponentsInChildren<TweenBase>() : target.GetComponents<TweenBase>();
 
 		foreach(TweenBase tween in tweens)
 		{

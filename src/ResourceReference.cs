@@ -113,12 +113,14 @@ public class ResourceReference
             // the cut is at index 17, leaving "UI/Icon.png".
             int find = assetPath.LastIndexOf(ResourcesString) + ResourcesString.Length;
             resourcePath = assetPath.Remove(0, find);
-            // The extension is removed from the last dot onward. If the name has no dot, loc is -1
-            // and Remove throws ArgumentOutOfRangeException.
+            // The extension is removed from the last dot onward; a name with no dot is kept whole.
             int loc = resourcePath.LastIndexOf('.');
             // Any dot in a folder name further up the path is left alone, because only the last
             // dot is used.
-            resourcePath = resourcePath.Remove(loc);
+            if (loc >= 0)
+            {
+                resourcePath = resourcePath.Remove(loc);
+            }
         }
 
         return resourcePath;

@@ -17,8 +17,8 @@ public abstract class TweenBase : MonoBehaviour
 	public TweenStyle style = TweenStyle.Once;
 
 	/// <summary>
-	/// For Loop, or PingPong with a loopCount of zero or less, this fires onFinishedEvent once per
-	/// cycle.
+	/// For Loop and PingPong, this also fires onFinishedEvent once per cycle, not only when a
+	/// positive loopCount is reached.
 	/// </summary>
 	public bool invokeOnFinishedAfterLoop = false;
 
@@ -147,22 +147,18 @@ public abstract class TweenBase : MonoBehaviour
 
 		if(style == TweenStyle.Loop)
 		{
-			// Keeps the fraction past 1. For example, 1.3 becomes 0.3, so time is not lost between
-			// cycles.
-			if(normalizedTime > 1)
+			// Keeps the fraction past either end. For example, 1.3 becomes 0.3 and -0.3 becomes 0.7,
+			// so time is not lost between cycles.
+			if(normalizedTime > 1 || normalizedTime < 0)
 			{
 				normalizedTime -= Mathf.Floor(normalizedTime);
 
-				if(loopCount > 0)
+				// When the count is reached, the tween is disabled at the end it plays toward.
+				if(loopCount > 0 && ++loopCounter >= loopCount)
 				{
-					// When the count is reached, the tween is disabled at the end value. The event
-					// still fires on the final cycle.
-					if(++loopCounter >= loopCount)
-					{
-						NormalizedTime = 1;
-						enabled = false;
-						loopCounter = 0;
-					}
+					NormalizedTime = amountPerDelta > 0 ? 1 : 0;
+					enabled = false;
+					loopCounter = 0;
 
 					if(onFinishedEvent != null)
 					{
@@ -195,13 +191,12 @@ public abstract class TweenBase : MonoBehaviour
 				normalizedTime -= Mathf.Floor(normalizedTime);
 				amountPerDelta = -amountPerDelta;
 
-				if(loopCount > 0)
+				// When the count is reached, the tween is disabled exactly at 0.
+				if(loopCount > 0 && ++loopCounter >= loopCount)
 				{
-					if(++loopCounter >= loopCount)
-					{
-						enabled = false;
-						loopCounter = 0;
-					}
+					NormalizedTime = 0;
+					enabled = false;
+					loopCounter = 0;
 
 					if(onFinishedEvent != null)
 					{
@@ -308,7 +303,7 @@ public abstract class TweenBase : MonoBehaviour
 	{
 		if(normalizedTime > 0)
 		{
-			amountPerDelta = -AmountPerDelta;
+			amountPerDelta = -Mathf.Abs(AmountPerDelta);
 		}
 		else
 		{

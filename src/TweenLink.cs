@@ -51,21 +51,24 @@ public class TweenLink : MonoBehaviour {
 		}
 
 		int finished = 0;
+		UnityAction count = delegate {
+			finished++;
+		};
 
+		// The listener is added before ResetAndPlay, so a tween that finishes during that call is
+		// counted too.
 		foreach (var tween in tweens) {
+			tween.onFinishedEvent.AddListener(count);
 			tween.ResetAndPlay(true);
-			// The listener is added after ResetAndPlay, so a tween that finishes during that call
-			// is never counted and the wait below would not end.
-			tween.onFinishedEvent.AddListener(
-				delegate {
-					finished++;
-				}
-			);
 		}
 
 		// With no tweens the loop ends at once and the link finishes in the same frame it starts.
 		while (finished < tweens.Count) {
 			yield return null;
+		}
+
+		foreach (var tween in tweens) {
+			tween.onFinishedEvent.RemoveListener(count);
 		}
 
 		if (onFinished != null) {

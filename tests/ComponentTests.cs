@@ -97,19 +97,27 @@ public class ComponentTests : AppTest
         Host.Run(0.6f);
         Assert.Equal(100f, X(c), 3);
         Assert.Equal(1, chainFinished);
+
+        a.duration = 0f;                             // a tween that ends within its own start still counts
+        chain.Play();
+        Host.Run(1.5f);
+        Assert.Equal(2, chainFinished);
     }
 
     [Fact]
     public void PlayTweenOnEnableReplaysItsGroupInReverseEachTimeTheObjectIsEnabled()
     {
-        GameObject panel = null;
-        RectTweenPosition slide = null, other = null;
+        GameObject panel = null, trigger = null;
+        RectTweenPosition slide = null, other = null, remote = null;
         Host.Build(() => {
             panel = Kit.Make("Panel", null).Off();
             panel.AddComponent<PlayTweenOnEnable>().Set("includeChildren", true).Set("group", 1).Set("direction", TweenBase.TweenDirection.Reverse);
             slide = Slide("Slide", panel.transform, 0.5f);
             slide.group = 1;
             other = Slide("Other", panel.transform, 0.5f);
+            remote = Slide("Remote", null, 0.5f);
+            trigger = Kit.Make("Trigger", null).Off();
+            trigger.AddComponent<PlayTweenOnEnable>().Set("target", remote.gameObject);
         });
 
         panel.SetActive(true);
@@ -124,6 +132,9 @@ public class ComponentTests : AppTest
         panel.SetActive(true);
         Assert.InRange(X(slide), 90f, 100f);
         Assert.True(slide.enabled);
+
+        trigger.SetActive(true);                     // a set target's tweens play, not the trigger's own
+        Assert.True(remote.enabled);
     }
 
     [Fact]
@@ -328,6 +339,7 @@ public class ComponentTests : AppTest
         UnityEngine.UI.Text onA = a.gameObject.AddComponent<UnityEngine.UI.Text>(), onC = c.gameObject.AddComponent<UnityEngine.UI.Text>();
         Assert.Same(onC, onA.GetComponentInSiblings<UnityEngine.UI.Text>(false));
         Assert.Same(onA, onA.GetComponentInSiblings<UnityEngine.UI.Text>(true));
+        Assert.Null(list.GetComponentInSiblings<UnityEngine.UI.Text>(true));   // a root object: no parent
 
         RectTransform b = (RectTransform)list.Find("B");
         b.anchorMin = b.anchorMax = new Vector2(0.5f, 0.5f);

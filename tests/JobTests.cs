@@ -44,6 +44,10 @@ public class JobTests : AppTest
         Assert.False(App.UI.SettingsIsActive);
         Assert.Equal("Checklists", App.UI.CurrentPanel);
         Assert.True(Shown("Checklists"));
+
+        Do("click HeaderMenuButton", "click HeaderSettingsButton");   // from the open menu the screen slides out too
+        Assert.True(App.UI.SettingsIsActive);
+        Assert.True(((RectTransform)GameObject.Find("Checklists").transform).anchoredPosition.x < 0);
     }
 
     [Fact]

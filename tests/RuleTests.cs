@@ -429,16 +429,20 @@ public class RuleTests : AppTest
         frames(2);                                   // 1.2 s: once ends, loop wraps, ping-pong turns back
         Assert.Equal("100 20 80", x());
         Assert.False(tweens[0].enabled);
-        Assert.Equal(new[] { 1, 1, 0 }, finished);
+        Assert.Equal(new[] { 1, 0, 0 }, finished);   // the loop reports only its last cycle
         frames(2);                                   // 1.8 s
         Assert.Equal("100 80 20", x());
         frames(4);                                   // 2.1 s: the second loop and the ping-pong cycle end; then nothing moves
-        Assert.Equal(new[] { 1, 2, 1 }, finished);
+        Assert.Equal(new[] { 1, 1, 1 }, finished);
         Assert.True(tweens.All(t => !t.enabled));
+        Assert.Equal("100 100 0", x());              // each stopped at its end
 
-        tweens[0].PlayReverse();                     // once, backwards: ends at 'from' and reports it
-        frames(4);
+        tweens[0].PlayReverse();                     // once, backwards: ends at 'from' and reports it, a toggle on the way keeping it
+        tweens[1].PlayReverse();                     // loop, backwards: wraps below 0 and stops at 0 after two cycles
+        frames(1);
+        tweens[0].Toggle();
+        frames(8);
         Assert.Equal(new[] { 2, 2, 1 }, finished);
-        Assert.StartsWith("0 100 ", x());            // each stopped at its end
+        Assert.Equal("0 0 0", x());
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in for Unity's built-in Camera and AudioSource components. Nothing is drawn or heard:
-// a Camera keeps its projection settings and maps world points to the viewport; an AudioSource
-// keeps its volume.
+// Stand-in for Unity's built-in Camera and AudioSource components and Graphics.Blit. Nothing is
+// drawn or heard: a Camera keeps its projection settings and maps world points to the viewport; an
+// AudioSource keeps its volume.
 using System.Linq;
 
 namespace UnityEngine
@@ -27,6 +27,12 @@ namespace UnityEngine
             if (halfHeight == 0f) return new Vector3(0.5f, 0.5f, p.z);
             return new Vector3(p.x / (halfHeight * aspect) * 0.5f + 0.5f, p.y / halfHeight * 0.5f + 0.5f, p.z);
         }
+    }
+
+    public static class Graphics
+    {
+        /// <summary>Copies source into dest; textures hold no pixels here, so nothing is copied.</summary>
+        public static void Blit(Texture source, RenderTexture dest) { }
     }
 
     public sealed class AudioSource : Behaviour
