@@ -61,8 +61,8 @@ public class NewThisWeekPanel : MoveableMainPanel
     private int itemCount;
     private int pageCount;
     /// <summary>
-    /// Parallel to newThisWeekContent in feed order; paging indexes into this list by position, not
-    /// by title order.
+    /// The feed's items in title order, as newThisWeekContent; paging indexes into this list by
+    /// position.
     /// </summary>
     private List<DiamondItem> localDiamondItems;
 
@@ -109,6 +109,7 @@ public class NewThisWeekPanel : MoveableMainPanel
             response["success"] = false;
             response["text"] = www.error;
         }
+        www.Dispose();
 
         // Return results by invoking callback method
         if (callback != null)
@@ -185,6 +186,7 @@ public class NewThisWeekPanel : MoveableMainPanel
 
             // Release titles sorted by title
             newThisWeekContent.Sort((NewThisWeekContent a, NewThisWeekContent b) => { return a.title.CompareTo(b.title); });
+            localDiamondItems.Sort((DiamondItem a, DiamondItem b) => { return string.Compare(a.MainDesc, b.MainDesc); });
 
             // Display results
             skip = 0;

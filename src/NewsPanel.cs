@@ -69,13 +69,13 @@ public class NewsPanel : MoveableMainPanel
                 DateTime lastWeek = DateTime.Now.AddDays(-7);
                 foreach (rssreader.items item in rdr.rowNews.item)
                 {
-                   // A story already collected under the same title is removed after this feed, so
-                   // the newer copy from this feed wins.
+                   // Of two stories under the same title the older copy is removed after this feed,
+                   // so the newer copy wins.
                    foreach(rssreader.items i in feedItems)
                     {
                         if(i.title == item.title)
                         {
-                            repeatedItems.Add(i);
+                            repeatedItems.Add(ConvertPubDateToDateTime(i.pubDate) > ConvertPubDateToDateTime(item.pubDate) ? item : i);
                         }
                     }
                        
@@ -116,12 +116,12 @@ public class NewsPanel : MoveableMainPanel
     private DateTime ConvertPubDateToDateTime(string pubDate)
     {
         DateTime temp = new DateTime();
-        // Only the first 25 characters are parsed, dropping what follows them. Shorter or empty
-        // dates become DateTime.MinValue, which the seven-day filter then drops.
-        if (!string.IsNullOrEmpty(pubDate) && pubDate.Length > 25)
+        // Only the first 25 characters are parsed, dropping what follows them. Shorter, empty or
+        // unreadable dates become DateTime.MinValue, which the seven-day filter then drops.
+        if (!string.IsNullOrEmpty(pubDate) && pubDate.Length >= 25)
         {
 
-            temp = DateTime.Parse(pubDate.Remove(25));
+            DateTime.TryParse(pubDate.Remove(25), out temp);
         }
         return temp;
     }
@@ -283,8 +283,7 @@ public class NewsPanel : MoveableMainPanel
 
     public void Refresh()
     {
-        StopCoroutine(GetAllFeeds());
-        StopCoroutine(PopulateAllfeedImages());
+        StopAllCoroutines();
         nothingToDisplay.SetActive(false); ;
         CleanUp();
         feedItems.Clear();

@@ -355,6 +355,7 @@ public class PullListBrowsePanel : MonoBehaviour, ITabActivateListener
 		else
 		{
 			Debug.Log(error);
+			HideLoading();
 		}
 	}
 

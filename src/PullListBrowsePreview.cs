@@ -53,6 +53,9 @@ public class PullListBrowsePreview : MonoBehaviour, IPointerClickHandler
 
 	void OnDisable()
 	{
+		// Closing stops a download still running, so the item loads again when it is reopened.
+		if (spinner.activeSelf)
+			cachedItem = null;
 		spinner.SetActive(false);
 	}
 
@@ -68,6 +71,9 @@ public class PullListBrowsePreview : MonoBehaviour, IPointerClickHandler
 		// replays the scale tween.
 		if (cachedItem != item)
 		{
+			// The last item's downloaded image is released; the placeholder stays.
+			if (cachedItem != null && rawImage.texture != imageNotAvailableTexture)
+				Destroy(rawImage.texture);
 			rawImage.texture = null;
 			// The image arrives asynchronously, so the image stays hidden and the spinner shows
 			// until OnImageReceived runs.
@@ -116,6 +122,7 @@ public class PullListBrowsePreview : MonoBehaviour, IPointerClickHandler
 		// placeholder.
 		if (string.IsNullOrEmpty(www.error))
 			texture = www.texture;
+		www.Dispose();
 
 		if (callback != null)
 		{

@@ -108,6 +108,11 @@ public class rssreader
             rowNews = new channel();
             rowNews.title = "Exception";
         }
+        finally
+        {
+            if (rssReader != null)
+                rssReader.Close();
+        }
     }
 
     string GetInnerText(XmlNode node)

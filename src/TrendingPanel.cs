@@ -45,12 +45,8 @@ public class TrendingPanel : MoveableMainPanel
         yield return (www);
         if(www.error != null){
             Debug.Log("ERROR: " + www.error);
-            // Only a host resolution failure shows the offline object. Other errors are only
-            // logged.
-            if (www.error.Contains("Could not resolve host"))
-            {
-                offlineObject.SetActive(true);
-            }
+            // Any failure shows the offline object, so no items are loaded from a missing manifest.
+            offlineObject.SetActive(true);
         }
         else{
             offlineObject.SetActive(false);
@@ -124,6 +120,8 @@ public class TrendingPanel : MoveableMainPanel
     /// </summary>
     public void Refresh()
     {
+        // Stops the load still running, so its items are not added after the cleanup.
+        StopAllCoroutines();
         offlineObject.SetActive(false);
         CleanUp();
         StartCoroutine(GetTrendingManifest());

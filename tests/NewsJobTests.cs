@@ -119,13 +119,13 @@ public class NewsJobTests : AppTest, IDisposable
         RunUntil(() => Text("NewThisWeekPageCount") != "0/0");
 
         Assert.Equal("1/2", Text("NewThisWeekPageCount"));
-        Assert.Equal(titles.Take(20).OrderBy(t => t), Texts("NewThisWeekTitle"));
+        Assert.Equal(titles.OrderBy(t => t).Take(20), Texts("NewThisWeekTitle"));
         RunUntil(() => Active("NewThisWeekThumb").All(g => g.GetComponent<RawImage>().texture?.width == 60));
         Assert.False(Find<Button>("NewThisWeekPrevious").interactable);
 
         Do("click NewThisWeekNext");
         Assert.Equal("2/2", Text("NewThisWeekPageCount"));
-        Assert.Equal(new[] { "T01", "T02", "T03", "T04", "T05" }, Texts("NewThisWeekTitle"));
+        Assert.Equal(new[] { "T21", "T22", "T23", "T24", "T25" }, Texts("NewThisWeekTitle"));
         Assert.False(Find<Button>("NewThisWeekLast").interactable);
         Do("click NewThisWeekFirst");
         Assert.Equal("1/2", Text("NewThisWeekPageCount"));
@@ -158,6 +158,7 @@ public class NewsJobTests : AppTest, IDisposable
         Assert.False(Shown("NewThisWeekPreviewAddButton"));
         RunUntil(() => Find<RawImage>("NewThisWeekPreviewImage").enabled);
         Assert.Equal(600, Image("NewThisWeekPreviewImage").width);
+        Texture first = Image("NewThisWeekPreviewImage");
         Assert.Contains("OpenURL: http://www.previewsworld.com/Catalog/JAN240000", Printed("click NewThisWeekPreviewLink"));
 
         Do("click NewThisWeekPreviewImageBG");
@@ -169,9 +170,18 @@ public class NewsJobTests : AppTest, IDisposable
         Assert.Equal("B TITLE", Text("NewThisWeekPreviewTitle").Trim());
         RunUntil(() => Find<RawImage>("NewThisWeekPreviewImage").enabled);
         Assert.Equal("ImageNotAvailable", Image("NewThisWeekPreviewImage").name);
+        Assert.False(first);   // the first item's image is destroyed
         Assert.Equal(600, ((RectTransform)GameObject.Find("NewThisWeekPreviewImageBG").transform).rect.width, 0);
         Do("click NewThisWeekPreview");
         Assert.False(Shown("NewThisWeekPreview"));
+
+        // Closed while its image downloads, the item loads its image when opened again.
+        Do("network on");
+        Host.Click("NewThisWeekTitle", 1);
+        Host.Click("NewThisWeekPreview");
+        Do("click NewThisWeekTitle 1");
+        RunUntil(() => Find<RawImage>("NewThisWeekPreviewImage").enabled, 3);
+        Assert.Equal(600, Image("NewThisWeekPreviewImage").width);
     }
 
     [Fact]
@@ -219,12 +229,14 @@ public class NewsJobTests : AppTest, IDisposable
     [Fact]
     public void Job9TrendingShowsOneItemPerManifestFolderAndGoesOffline()
     {
-        Serve("/uploads/manifest.txt", "first\r\nsecond\n");
         Serve("/uploads/first/text.txt", "[[\"Big event\",\"Everyone is talking\"]]");
         web["/uploads/first/image.png"] = Png(1200, 600);
         Serve("/uploads/second/text.txt", "[[\"Quiet news\",\"No picture here\"]]");
         StartApp();
         Do("click HeaderMenuButton", "click MenuTrending");
+        RunUntil(() => Shown("TrendingOffline"), 3);   // no manifest yet
+        Serve("/uploads/manifest.txt", "first\r\nsecond\n");
+        Do("click TrendingRefresh");
         RunUntil(() => Shown("TrendingTitle1") && Shown("TrendingTitle2"));
 
         Assert.Equal(2, Active("TrendingItem(Clone)").Length);
@@ -245,5 +257,12 @@ public class NewsJobTests : AppTest, IDisposable
         Do("drag TrendingContent -400");
         RunUntil(() => Active("TrendingItem(Clone)").Length == 1 && Shown("TrendingTitle2"));
         Assert.Equal(new[] { "Quiet news" }, Texts("TrendingTitle2"));
+
+        // A refresh while the items still load starts the list again.
+        Serve("/uploads/manifest.txt", string.Concat(Enumerable.Repeat("second\n", 30)));
+        Do("click TrendingRefresh", "click TrendingRefresh");
+        RunUntil(() => Active("TrendingItem(Clone)").Length >= 30);
+        Do("wait 1");
+        Assert.Equal(30, Active("TrendingItem(Clone)").Length);
     }
 }

@@ -389,7 +389,9 @@ public class RuleTests : AppTest
         });
         panel.urlFeeds = new[] {
             Feed("one.xml", Rss(Story("Alpha", "one/alpha", 1) + Story("Old", "one/old", 8) + Story("Beta", "one/beta", 2)
-                                + Story("Gamma", "one/gamma", 1) + Story("Undated", "one/undated", null))),
+                                + Story("Gamma", "one/gamma", 1) + Story("Undated", "one/undated", null)
+                                + Story("Odd", "one/odd", null, "<pubDate>sometime during the last week</pubDate>")
+                                + Story("Weekly", "one/weekly", 1) + Story("Weekly", "one/weekly-old", 8))),
             Feed("unreachable.xml"),
             Feed("two.xml", Rss(Story("Alpha", "two/alpha", 0.1) + Story("Delta", "two/delta", 9))) };
         panel.Set("feedItems", new List<rssreader.items>());     // as Start leaves it
@@ -398,8 +400,8 @@ public class RuleTests : AppTest
         IEnumerator routine = panel.GetAllFeeds();
         for (int i = 0; i <= panel.urlFeeds.Length; i++) Assert.True(routine.MoveNext());
 
-        // Alpha from the later feed replaces the first; stale and undated stories are dropped.
-        Assert.Equal(new[] { "one/beta", "one/gamma", "two/alpha" }, Get<List<rssreader.items>>(panel, "feedItems").Select(s => s.link).OrderBy(l => l));
+        // The newer Alpha and the recent Weekly stay; stale, undated and unreadable stories are dropped.
+        Assert.Equal(new[] { "one/beta", "one/gamma", "one/weekly", "two/alpha" }, Get<List<rssreader.items>>(panel, "feedItems").Select(s => s.link).OrderBy(l => l));
     }
 
     // ---- tweens ----
