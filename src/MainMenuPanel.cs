@@ -59,6 +59,7 @@ public class MainMenuPanel : MoveableMainPanel {
 
 			mainMenu.TransitionOutToLeft();
 			mainMenu.DeactivateDelayed(App.Options.DefaultTransitionDuration);
+			App.UI.HeaderPanel.turnOnCollider (false);
 		}
 	}
 

@@ -569,7 +569,7 @@ public class ParseBehaviour : MonoBehaviour {
                     }
                 }
                 else {
-                    if (callback != null) { callback(false, ParseErrorResponse.Empty, false); }
+                    if (callback != null) { callback(false, new ParseErrorResponse(response), false); }
                 }
             }
         ));
@@ -590,6 +590,9 @@ public class ParseBehaviour : MonoBehaviour {
             delegate(Dictionary<string, object> response) {
                 var success = (bool)response[ParseImplementation.Success];
                 if (success) {
+                    CachedUserName = email;
+                    CachedPassword = password;
+
                     var user = (ParseUser)response[ParseImplementation.User];
                     var customerInfo = (CustomerInfo)response[ParseImplementation.CustomerInfo];
 

@@ -37,6 +37,7 @@ public class JobTests : AppTest
 
         Do("click HeaderMenuButton", "swipe left");
         Assert.False(App.UI.MainMenuIsActive);
+        Assert.False(Shown("HeaderAlphaCollider"));
 
         Do("click HeaderSettingsButton");
         Assert.True(App.UI.SettingsIsActive);

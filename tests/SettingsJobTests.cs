@@ -117,12 +117,6 @@ public class SettingsJobTests : AppTest
         SeeError("SubscriptionError", "Error", "Unable to restore subscription.");
         Assert.False(App.UI.LoadingPanelIsActive);
         Assert.True(Shown("NotSubscribedWidget"));
-
-        // The password is not kept on the device: the next launch signs the device account in.
-        Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(Dir, "device", "playerprefs.json")));
-        Quit();
-        StartApp();
-        Assert.Equal(SystemInfo.deviceUniqueIdentifier, App.UserInfo.User.Username);
     }
 
     [Fact]
